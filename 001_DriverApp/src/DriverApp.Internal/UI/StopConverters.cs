@@ -1,0 +1,45 @@
+using System;
+using System.Linq.Expressions;
+using Xamarin.Forms;
+using System.Globalization;
+using DriverApp.ViewModels;
+
+namespace DriverApp.UI
+{
+    public class FirstItemConverter : IValueConverter
+    {
+        public FirstItemConverter()
+        {
+        }
+
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return (int)value == 0;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+
+    public class MiddleItemConverted : IValueConverter
+    {
+        public MiddleItemConverted(int total)
+        {
+            _total = total;
+        }
+
+        private int _total;
+
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return (int)value == 0;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+}

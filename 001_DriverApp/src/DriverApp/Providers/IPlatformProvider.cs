@@ -1,0 +1,11 @@
+namespace DriverApp.Providers
+{
+    public interface IPlatformProvider
+    {
+        bool Simulator();
+        string AppVersion();
+        string AppBuild();
+
+        string DBPath();
+    }
+}

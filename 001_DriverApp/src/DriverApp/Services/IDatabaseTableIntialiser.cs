@@ -1,0 +1,7 @@
+namespace DriverApp.Services
+{
+    public interface IDatabaseTableIntialiser
+    {
+        void Initialise();
+    }
+}

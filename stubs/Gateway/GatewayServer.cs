@@ -229,7 +229,7 @@ namespace DriverApp.Gateway
             tour.Version++;
         }
 
-        /// <summary>The dispatcher's tour whose shift holds the slot, with the fewest reservations overlapping it.</summary>
+        /// <summary>The dispatcher's tour whose shift holds the slot, with the fewest reservations overlapping it, then the fewest stops.</summary>
         private Tour TourFor(string dispatcherId, TimeRange slot, out int overlaps)
         {
             Tour best = null;
@@ -237,7 +237,7 @@ namespace DriverApp.Gateway
             foreach (var tour in _tours.Values.Where(t => t.DispatcherId == dispatcherId && t.Shift.Start <= slot.Start && slot.End <= t.Shift.End))
             {
                 int count = tour.WayPoints.Count(w => w.WayPointID != null && w.TimeSlot.Start < slot.End && slot.Start < w.TimeSlot.End);
-                if (count < overlaps)
+                if (count < overlaps || count == overlaps && tour.WayPoints.Count < best.WayPoints.Count)
                 {
                     best = tour;
                     overlaps = count;

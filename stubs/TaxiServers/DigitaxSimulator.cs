@@ -186,14 +186,15 @@ namespace TaxiServers
                 int key = data[0] & 0x7f;
                 text += " " + (key == 2 ? "stop" : key == 1 ? "return" : key == 16 ? "divider" : key == 8 ? "undo" : key == 4 ? "CR" : key.ToString())
                     + (data[0] >= 128 ? " press" : "");
-                if (key == 2 && Status == 2)
+                // the stop key ends the trip (the app also presses return while counting, when it opens its end dialog)
+                if ((key == 2 || key == 1) && Status == 2)
                 {
                     _fare = Fare;
                     Status = 3;
                     _trips[_trips.Count - 1][0] = _nextReceipt++;
                     _trips[_trips.Count - 1][2] = _fare;
                 }
-                else if (key == 1)
+                if (key == 1)
                 {
                     _fare = 0;
                     Tariff = 0;

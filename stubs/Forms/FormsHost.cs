@@ -43,14 +43,16 @@ namespace FormsStandIn
             _out.WriteLine(text);
         }
 
-        // Creates and starts the app; returns what it printed.
-        public string Start(Func<Application> create)
+        // Creates the app and shows its first page, as the launcher does; returns what it printed.
+        public string Create(Func<Application> create)
         {
-            return Do(() =>
-            {
-                App = create();
-                App.SendStart();
-            });
+            return Do(() => App = create());
+        }
+
+        // Starts the created app (OnStart); returns what it printed.
+        public string Start()
+        {
+            return Do(App.SendStart);
         }
 
         // Runs one command line (screen, tap <text>, row <n>, menu, tab <n>, back) and returns what it printed.
@@ -84,7 +86,7 @@ namespace FormsStandIn
             var masters = App.Shown.OfType<MasterDetailPage>().Where(m => m.IsPresented).Select(m => m.Master).ToList();
             foreach (var page in App.Shown)
             {
-                lines.Add((masters.Contains(page) ? "menu: " : "page: ") + page.Title);
+                lines.Add((masters.Contains(page) ? "menu " : "page ") + page.GetType().Name + ": " + page.Title);
                 var tabs = page as TabbedPage;
                 if (tabs != null)
                     lines.Add("tabs: " + string.Join(" | ", tabs.Children.Select(p => p == tabs.CurrentPage ? "*" + p.Title + "*" : p.Title)));
@@ -264,11 +266,14 @@ namespace FormsStandIn
             }
             if (data != null)
             {
+                // the app's own folder on the device: its working and personal folder
                 Directory.CreateDirectory(data);
                 Directory.SetCurrentDirectory(data);
+                Environment.SetEnvironmentVariable("HOME", Directory.GetCurrentDirectory());
             }
             var host = new FormsHost(settings, photo, version, build);
-            Console.Write(host.Start(create));
+            Console.Write(host.Create(create));
+            Console.Write(host.Start());
             string line;
             while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
                 if (line.Trim().Length > 0)

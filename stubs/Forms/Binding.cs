@@ -29,7 +29,6 @@ namespace Xamarin.Forms
     public class Binding : BindingBase
     {
         public string Path { get; set; }
-        public IValueConverter Converter { get; set; }
 
         public Binding(string path)
         {
@@ -55,15 +54,13 @@ namespace Xamarin.Forms
         object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture);
     }
 
-    public class BindableObject : INotifyPropertyChanged
+    public class BindableObject
     {
         private readonly Dictionary<BindableProperty, object> _values = new Dictionary<BindableProperty, object>();
         private readonly Dictionary<BindableProperty, Binding> _bindings = new Dictionary<BindableProperty, Binding>();
         private object _bindingContext;
         private INotifyPropertyChanged _watched;
         internal bool ContextSet;
-
-        public event PropertyChangedEventHandler PropertyChanged;
 
         public object BindingContext
         {
@@ -105,12 +102,6 @@ namespace Xamarin.Forms
             if (Equals(old, value))
                 return;
             property.Changed?.Invoke(this, old, value);
-            OnPropertyChanged(property.PropertyName);
-        }
-
-        protected virtual void OnPropertyChanged(string propertyName = null)
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
         public void SetBinding(BindableProperty targetProperty, BindingBase binding)
@@ -133,8 +124,6 @@ namespace Xamarin.Forms
         {
             var binding = _bindings[property];
             var value = binding.Read(_bindingContext);
-            if (binding.Converter != null)
-                value = binding.Converter.Convert(value, property.ReturnType, null, CultureInfo.CurrentUICulture);
             if (value is string && property.ReturnType == typeof(ImageSource))
                 value = (ImageSource)(string)value;
             else if (value != null && !property.ReturnType.IsInstanceOfType(value) && value is IConvertible)

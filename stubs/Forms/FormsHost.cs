@@ -161,7 +161,11 @@ namespace FormsStandIn
                 return ((FileImageSource)source).File;
             if (stream.Loaded == null)
                 using (var s = stream.Stream())
-                    stream.Loaded = s.CopyToAsync(Stream.Null).ContinueWith(t => s.Position).Result;
+                {
+                    var copy = new MemoryStream();
+                    s.CopyTo(copy);
+                    stream.Loaded = copy.Length;
+                }
             return "picture of " + stream.Loaded + " bytes";
         }
 

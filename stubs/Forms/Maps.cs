@@ -22,7 +22,7 @@ namespace Xamarin.Forms.Maps
         public PinType Type { get; set; }
     }
 
-    public enum PinType { Generic, Place, SavedPin, SearchResult }
+    public enum PinType { Place, SearchResult }
 
     public struct Position
     {

@@ -67,8 +67,6 @@ namespace Xamarin.Forms
 
     public interface INavigation
     {
-        IReadOnlyList<Page> NavigationStack { get; }
-        IReadOnlyList<Page> ModalStack { get; }
         Task PushAsync(Page page);
         Task<Page> PopAsync();
         Task PushModalAsync(Page page);
@@ -83,16 +81,6 @@ namespace Xamarin.Forms
         public NavigationProxy(NavigationPage page)
         {
             _page = page;
-        }
-
-        public IReadOnlyList<Page> NavigationStack
-        {
-            get { return _page == null ? new List<Page>() : _page.Stack; }
-        }
-
-        public IReadOnlyList<Page> ModalStack
-        {
-            get { return Application.Current.Modals; }
         }
 
         public Task PushAsync(Page page)
@@ -150,11 +138,6 @@ namespace Xamarin.Forms
         public Page CurrentPage
         {
             get { return Stack[Stack.Count - 1]; }
-        }
-
-        public Task PushAsync(Page page)
-        {
-            return Proxy.PushAsync(page);
         }
 
         public Task<Page> PopAsync()

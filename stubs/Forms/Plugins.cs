@@ -9,7 +9,7 @@ using Plugin.Share.Abstractions;
 
 namespace Plugin.Media.Abstractions
 {
-    public enum PhotoSize { Small, Medium, Large, Full }
+    public enum PhotoSize { Medium, Full }
 
     public class StoreCameraMediaOptions
     {

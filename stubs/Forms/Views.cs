@@ -270,7 +270,6 @@ namespace Xamarin.Forms
             set { SetValue(CommandProperty, value); }
         }
 
-        public object CommandParameter { get; set; }
         public Color TextColor { get; set; }
 
         public event EventHandler Clicked;
@@ -279,8 +278,8 @@ namespace Xamarin.Forms
         internal void SendClicked()
         {
             Clicked?.Invoke(this, EventArgs.Empty);
-            if (Command != null && Command.CanExecute(CommandParameter))
-                Command.Execute(CommandParameter);
+            if (Command != null && Command.CanExecute(null))
+                Command.Execute(null);
         }
     }
 
@@ -379,12 +378,10 @@ namespace Xamarin.Forms
     public class SelectedItemChangedEventArgs : EventArgs
     {
         public object SelectedItem { get; }
-        public int SelectedItemIndex { get; }
 
-        public SelectedItemChangedEventArgs(object selectedItem, int selectedItemIndex)
+        public SelectedItemChangedEventArgs(object selectedItem)
         {
             SelectedItem = selectedItem;
-            SelectedItemIndex = selectedItemIndex;
         }
     }
 
@@ -427,7 +424,7 @@ namespace Xamarin.Forms
                 if (Equals(_selectedItem, value))
                     return;
                 _selectedItem = value;
-                ItemSelected?.Invoke(this, new SelectedItemChangedEventArgs(value, _items.IndexOf(value)));
+                ItemSelected?.Invoke(this, new SelectedItemChangedEventArgs(value));
             }
         }
 

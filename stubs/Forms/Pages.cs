@@ -290,10 +290,10 @@ namespace Xamarin.Forms
             }
         }
 
-        // The screen is redrawn after the running handler ends: pages that left disappear, new ones appear.
+        // On the host the screen is redrawn after the running handler ends: pages that left disappear, new ones appear.
         internal void ShownChanged()
         {
-            if (SynchronizationContext.Current == null)
+            if (!(SynchronizationContext.Current is FormsStandIn.UiThread))
                 Refresh();
             else if (!_refreshPosted)
             {

@@ -3,7 +3,7 @@ using Xamarin.Forms;
 using DriverApp.ViewModels;
 using Plugin.DeviceInfo;
 using DriverApp.Configuration;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using DriverApp.Services;
 
 namespace DriverApp.UI

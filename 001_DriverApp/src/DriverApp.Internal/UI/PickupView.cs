@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using DriverApp.ViewModels;
-using Client.Abstractions.Models;
 using DistanceCalculation;
 
 namespace DriverApp.UI

@@ -1,6 +1,6 @@
 using Xamarin.Forms;
 using DriverApp.ViewModels;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace DriverApp.UI
 {

@@ -1,8 +1,7 @@
 using Xamarin.Forms;
 using DriverApp.ViewModels;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using DriverApp.Configuration;
-using DriverApp.PageFragments;
 using Autofac;
 using DriverApp.Services;
 

@@ -1,0 +1,10 @@
+using Xamarin.Forms;
+
+namespace DriverApp.UI
+{
+    public static class ZalradexPallet
+    {
+        public static readonly Color Blue = Color.FromRgb(0, 84, 159);
+        public static readonly Color White = Color.White;
+    }
+}

@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using DriverApp.Gateway;
 using DriverApp.Models;
 using FormsStandIn;
+using Xunit;
 
 namespace DriverApp.Tests.Cargo
 {
@@ -74,6 +75,23 @@ namespace DriverApp.Tests.Cargo
         public void Dispose()
         {
             Server.Stop();
+        }
+    }
+
+    // A test class on the gateway, each test with its own app folder.
+    public abstract class CargoTests : IClassFixture<CargoGateway>, IDisposable
+    {
+        protected readonly CargoGateway _gateway;
+        protected readonly string _folder = Directory.CreateTempSubdirectory().FullName;
+
+        protected CargoTests(CargoGateway gateway)
+        {
+            _gateway = gateway;
+        }
+
+        public virtual void Dispose()
+        {
+            Directory.Delete(_folder, true);
         }
     }
 }

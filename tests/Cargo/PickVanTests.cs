@@ -12,20 +12,16 @@ namespace DriverApp.Tests.Cargo
 {
     // Issue 6: from the login page to Pick Van, with the vans of the day's tours from the gateway, and on to the main page.
     [Collection("cargo")]
-    public class PickVanTests : IClassFixture<CargoGateway>, IDisposable
+    public class PickVanTests : CargoTests
     {
-        private readonly CargoGateway _gateway;
-        private readonly string _folder = Directory.CreateTempSubdirectory().FullName;
-
-        public PickVanTests(CargoGateway gateway)
+        public PickVanTests(CargoGateway gateway) : base(gateway)
         {
-            _gateway = gateway;
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             _gateway.Server.Log = null;
-            Directory.Delete(_folder, true);
+            base.Dispose();
         }
 
         // The gateway's log is written while the app waits for the tours: the HUD's message then.

@@ -8,19 +8,10 @@ namespace DriverApp.Tests.Cargo
 {
     // Issue 7: the chosen van's schedule, its popup and states, the route map, the side menu and the collection info.
     [Collection("cargo")]
-    public class ScheduleTests : IClassFixture<CargoGateway>, IDisposable
+    public class ScheduleTests : CargoTests
     {
-        private readonly CargoGateway _gateway;
-        private readonly string _folder = Directory.CreateTempSubdirectory().FullName;
-
-        public ScheduleTests(CargoGateway gateway)
+        public ScheduleTests(CargoGateway gateway) : base(gateway)
         {
-            _gateway = gateway;
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(_folder, true);
         }
 
         private static string[] Rows(FormsStandIn.FormsHost host)

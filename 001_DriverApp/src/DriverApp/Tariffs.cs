@@ -51,7 +51,7 @@ namespace driverApp
 		public string _strError = "";
 		public string _strMD5 = "";
 
-		private string _strServer = "http://203.0.113.10/restapi/";
+		public string _strServer = "http://203.0.113.10/restapi/";
 
 		public Tariffs()
 		{

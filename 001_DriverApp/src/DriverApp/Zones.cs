@@ -16,6 +16,8 @@ namespace driverApp
 		public string _strError = "";
 		public string _strMD5 = "";
 
+		public string _strServer = "http://203.0.113.10/webapi/";
+
 		public Zones()
 		{
 			_nzones = 0;
@@ -27,7 +29,7 @@ namespace driverApp
 
 			string result = "";
 			string url =
-					String.Format("http://203.0.113.10/webapi/getzones.php?company_ids={0}&version={1}&md5=True",
+					String.Format(_strServer + "getzones.php?company_ids={0}&version={1}&md5=True",
 					strCompanyId, strVersion);
 
 			try
@@ -54,7 +56,7 @@ namespace driverApp
 
 			int result = 0;
 			string url =
-					String.Format("http://203.0.113.10/webapi/getzones.php?company_ids={0}&version={1}&mini={2}",
+					String.Format(_strServer + "getzones.php?company_ids={0}&version={1}&mini={2}",
 					strCompanyId, strVersion, bMini);
 
 			try

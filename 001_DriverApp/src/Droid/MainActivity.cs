@@ -137,7 +137,6 @@ namespace driverApp
 			_bLandscape = IsLandscape (this);
 			_bTablet = IsTabletDevice (this);
 
-            fetchGooglePlayVersion();
 
 
 			_strVersion = this.PackageManager.GetPackageInfo (this.PackageName, 0).VersionName;
@@ -151,6 +150,9 @@ namespace driverApp
 
 			BookingRepository.Init ( this );
 			_cd = new CarData ( this );
+			_zones._strServer = _cd._strWebServer + "/webapi/";
+			_tariffs._strServer = _cd._strWebServer + "/restapi/";
+            fetchGooglePlayVersion();
 
 			bluetoothAdapter = BluetoothAdapter.DefaultAdapter;
 			if (bluetoothAdapter == null) 
@@ -324,7 +326,7 @@ namespace driverApp
 
             try 
             {
-                _googleWebClient.DownloadStringAsync(new System.Uri("https://play.google.com/store/apps/details?id=driverApp.driverApp"));
+                _googleWebClient.DownloadStringAsync(new System.Uri(_cd._strUpdateCheckUrl));
             }
             catch (Exception)
             {
@@ -363,7 +365,7 @@ namespace driverApp
 		    base.OnCreateOptionsMenu ( menu );
 
 		    MenuInflater menuInflater = this.MenuInflater;
-		    menuInflater.Inflate ( Resource.Drawable.itemlayout, menu );
+		    menuInflater.Inflate ( Resource.Menu.itemlayout, menu );
 
 		    return true;
 		}
@@ -525,7 +527,7 @@ namespace driverApp
 
                 case Resource.Id.action_test_update:
 				{
-					DownloadFile("http://updates.example/dl/android/driverApp.test.apk");
+					DownloadFile(_cd._strUpdateUrl);
 				}
 				break;
             }
@@ -1278,7 +1280,7 @@ namespace driverApp
 					}
 					Toast.MakeText ( this, this.Resources.GetText(Resource.String.str_login), ToastLength.Short).Show ();
 
-					string _url = string.Format("http://203.0.113.10/webapi/driverapp.php?company_ids={0}", _cd._SystemId);
+					string _url = string.Format(_cd._strWebServer + "/webapi/driverapp.php?company_ids={0}", _cd._SystemId);
 					try
 					{
 						Byte[] pageData = webClient.DownloadData(_url);

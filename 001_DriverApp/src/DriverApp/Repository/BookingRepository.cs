@@ -50,7 +50,7 @@ namespace driverApp
 		{
 			if (activity != null)
 				{	_activity = activity;	}
-			databasePath = Path.Combine (Environment.GetFolderPath (Environment.SpecialFolder.Personal), databaseName);
+			databasePath = Path.Combine (System.Environment.GetFolderPath (System.Environment.SpecialFolder.Personal), databaseName);
 
 			if (!System.IO.File.Exists (databasePath)) 
 			{	

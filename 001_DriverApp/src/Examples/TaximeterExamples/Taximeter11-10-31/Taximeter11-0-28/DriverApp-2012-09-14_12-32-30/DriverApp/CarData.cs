@@ -25,6 +25,9 @@ namespace driverApp
     public int _ServerPort;
     public Location _currentLocation;
     public string _strMD5Zones = "";
+    public string _strWebServer = "http://203.0.113.10";
+    public string _strUpdateCheckUrl = "https://play.google.com/store/apps/details?id=driverApp.driverApp";
+    public string _strUpdateUrl = "http://updates.example/dl/android/driverApp.test.apk";
 
     public CarData(Android.App.Activity activity)
     {
@@ -93,6 +96,9 @@ namespace driverApp
             {
           _strMD5Zones = prefs.GetString ("MD5Zones", "");
             }
+      _strWebServer = prefs.GetString ("WebServer", _strWebServer);
+      _strUpdateCheckUrl = prefs.GetString ("UpdateCheckUrl", _strUpdateCheckUrl);
+      _strUpdateUrl = prefs.GetString ("UpdateUrl", _strUpdateUrl);
         return bRet;
     }
 
@@ -123,6 +129,9 @@ namespace driverApp
               editor.PutString("ServerIP", _ServerIP);
               editor.PutInt("ServerPort", _ServerPort);
               editor.PutString("MD5Zones", _strMD5Zones);
+              editor.PutString("WebServer", _strWebServer);
+              editor.PutString("UpdateCheckUrl", _strUpdateCheckUrl);
+              editor.PutString("UpdateUrl", _strUpdateUrl);
 
               editor.Commit();
           }

@@ -23,6 +23,15 @@ namespace driverApp {
 			
 			// aapt resource value: 0x7f060000
 			public const int printer_array = 2131099648;
+			
+			// aapt resource value: 0x7f060003
+			public const int printer_values = 2131099651;
+			
+			// aapt resource value: 0x7f060004
+			public const int TIMESCALE_menu_strings = 2131099652;
+			
+			// aapt resource value: 0x7f060005
+			public const int payment_menu_strings = 2131099653;
 
 			static Array() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
@@ -112,6 +121,24 @@ namespace driverApp {
 			// aapt resource value: 0x7f020015
 			public const int taxisystemsmall = 2130837525;
 			
+			// aapt resource value: 0x7f020016
+			public const int ic_login = 2130837526;
+			
+			// aapt resource value: 0x7f020017
+			public const int ic_web = 2130837527;
+			
+			// aapt resource value: 0x7f020018
+			public const int ic_history = 2130837528;
+			
+			// aapt resource value: 0x7f020019
+			public const int ic_info = 2130837529;
+			
+			// aapt resource value: 0x7f02001a
+			public const int secure = 2130837530;
+			
+			// aapt resource value: 0x7f02001b
+			public const int steering = 2130837531;
+
 			static Drawable() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}
@@ -323,6 +350,132 @@ namespace driverApp {
 			// aapt resource value: 0x7f070009
 			public const int webView1 = 2131165193;
 			
+			// aapt resource value: 0x7f070043
+			public const int viewPager1 = 2131165251;
+			
+			// aapt resource value: 0x7f070044
+			public const int schedule_digital_clock = 2131165252;
+			
+			// aapt resource value: 0x7f070045
+			public const int textView_taxameter = 2131165253;
+			
+			// aapt resource value: 0x7f070046
+			public const int textView_status_gps = 2131165254;
+			
+			// aapt resource value: 0x7f070047
+			public const int textView_server = 2131165255;
+			
+			// aapt resource value: 0x7f070048
+			public const int textViewStatus = 2131165256;
+			
+			// aapt resource value: 0x7f070049
+			public const int buttonAuthenticate = 2131165257;
+			
+			// aapt resource value: 0x7f07004a
+			public const int editTextSystemId = 2131165258;
+			
+			// aapt resource value: 0x7f07004b
+			public const int spinnerPrinter = 2131165259;
+			
+			// aapt resource value: 0x7f07004c
+			public const int bookingWebView1 = 2131165260;
+			
+			// aapt resource value: 0x7f07004d
+			public const int buttonStartEnd = 2131165261;
+			
+			// aapt resource value: 0x7f07004e
+			public const int buttonBack = 2131165262;
+			
+			// aapt resource value: 0x7f07004f
+			public const int buttonForward = 2131165263;
+			
+			// aapt resource value: 0x7f070050
+			public const int buttonStatusUpdate = 2131165264;
+			
+			// aapt resource value: 0x7f070051
+			public const int SpinnerTimeScale = 2131165265;
+			
+			// aapt resource value: 0x7f070052
+			public const int inf_zone = 2131165266;
+			
+			// aapt resource value: 0x7f070053
+			public const int inf_bookings = 2131165267;
+			
+			// aapt resource value: 0x7f070054
+			public const int inf_cars = 2131165268;
+			
+			// aapt resource value: 0x7f070055
+			public const int textViewDialogPrice = 2131165269;
+			
+			// aapt resource value: 0x7f070056
+			public const int spinnerDialogPaymentType = 2131165270;
+			
+			// aapt resource value: 0x7f070057
+			public const int buttonPrintJob = 2131165271;
+			
+			// aapt resource value: 0x7f070058
+			public const int editTextPrice = 2131165272;
+			
+			// aapt resource value: 0x7f070059
+			public const int buttonSaveReceipt = 2131165273;
+			
+			// aapt resource value: 0x7f07005a
+			public const int buttonCancel = 2131165274;
+			
+			// aapt resource value: 0x7f07005b
+			public const int buttonStartStreet = 2131165275;
+			
+			// aapt resource value: 0x7f07005c
+			public const int textViewDialogCustomerNo = 2131165276;
+			
+			// aapt resource value: 0x7f07005d
+			public const int textViewDialogCost = 2131165277;
+			
+			// aapt resource value: 0x7f07005e
+			public const int acceptOrderIdViev = 2131165278;
+			
+			// aapt resource value: 0x7f07005f
+			public const int spinnerDialogTariffType = 2131165279;
+			
+			// aapt resource value: 0x7f070060
+			public const int textViewDialogPriceTar = 2131165280;
+			
+			// aapt resource value: 0x7f070061
+			public const int buttonNavigateGoogle = 2131165281;
+			
+			// aapt resource value: 0x7f070062
+			public const int numberPickerNodeId = 2131165282;
+			
+			// aapt resource value: 0x7f070063
+			public const int acceptOrderTextViev = 2131165283;
+			
+			// aapt resource value: 0x7f070064
+			public const int action_test_digitax = 2131165284;
+			
+			// aapt resource value: 0x7f070065
+			public const int parameters = 2131165285;
+			
+			// aapt resource value: 0x7f070066
+			public const int action_show_clock = 2131165286;
+			
+			// aapt resource value: 0x7f070067
+			public const int action_show_dark = 2131165287;
+			
+			// aapt resource value: 0x7f070068
+			public const int exit = 2131165288;
+			
+			// aapt resource value: 0x7f070069
+			public const int action_clear_printer_adress = 2131165289;
+			
+			// aapt resource value: 0x7f07006a
+			public const int action_clear_login_data = 2131165290;
+			
+			// aapt resource value: 0x7f07006b
+			public const int clear_history = 2131165291;
+			
+			// aapt resource value: 0x7f07006c
+			public const int action_test_update = 2131165292;
+
 			static Id() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}
@@ -381,6 +534,45 @@ namespace driverApp {
 			// aapt resource value: 0x7f03000f
 			public const int StartTrip = 2130903055;
 			
+			// aapt resource value: 0x7f030010
+			public const int MyFragment = 2130903056;
+			
+			// aapt resource value: 0x7f030011
+			public const int MyFragmentLogin = 2130903057;
+			
+			// aapt resource value: 0x7f030012
+			public const int MyFragmentBooking = 2130903058;
+			
+			// aapt resource value: 0x7f030013
+			public const int MyFragmentHistory = 2130903059;
+			
+			// aapt resource value: 0x7f030014
+			public const int MyFragmentInfo = 2130903060;
+			
+			// aapt resource value: 0x7f030015
+			public const int ListItem = 2130903061;
+			
+			// aapt resource value: 0x7f030016
+			public const int info_item = 2130903062;
+			
+			// aapt resource value: 0x7f030017
+			public const int dialog_customer = 2130903063;
+			
+			// aapt resource value: 0x7f030018
+			public const int dialog_customer_end = 2130903064;
+			
+			// aapt resource value: 0x7f030019
+			public const int dialog_print = 2130903065;
+			
+			// aapt resource value: 0x7f03001a
+			public const int dialog_popup = 2130903066;
+			
+			// aapt resource value: 0x7f03001b
+			public const int dialog_NAV = 2130903067;
+			
+			// aapt resource value: 0x7f03001c
+			public const int dialog_accept = 2130903068;
+
 			static Layout() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}
@@ -400,6 +592,12 @@ namespace driverApp {
 			// aapt resource value: 0x7f040002
 			public const int short_click = 2130968578;
 			
+			// aapt resource value: 0x7f040003
+			public const int textalert = 2130968579;
+			
+			// aapt resource value: 0x7f040004
+			public const int click = 2130968580;
+
 			static Raw() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}
@@ -725,11 +923,246 @@ namespace driverApp {
 			// aapt resource value: 0x7f050006
 			public const int title_paired_devices = 2131034118;
 			
+			// aapt resource value: 0x7f050069
+			public const int str_start = 2131034217;
+			
+			// aapt resource value: 0x7f05006a
+			public const int str_booking = 2131034218;
+			
+			// aapt resource value: 0x7f05006b
+			public const int str_history = 2131034219;
+			
+			// aapt resource value: 0x7f05006c
+			public const int str_network = 2131034220;
+			
+			// aapt resource value: 0x7f05006d
+			public const int str_no_network = 2131034221;
+			
+			// aapt resource value: 0x7f05006e
+			public const int str_no_GPS = 2131034222;
+			
+			// aapt resource value: 0x7f05006f
+			public const int str_show_clock_on = 2131034223;
+			
+			// aapt resource value: 0x7f050070
+			public const int str_show_clock_off = 2131034224;
+			
+			// aapt resource value: 0x7f050071
+			public const int str_show_dark_on = 2131034225;
+			
+			// aapt resource value: 0x7f050072
+			public const int str_show_dark_off = 2131034226;
+			
+			// aapt resource value: 0x7f050073
+			public const int str_exit = 2131034227;
+			
+			// aapt resource value: 0x7f050074
+			public const int str_request_info = 2131034228;
+			
+			// aapt resource value: 0x7f050075
+			public const int str_pickup = 2131034229;
+			
+			// aapt resource value: 0x7f050076
+			public const int str_customer_end = 2131034230;
+			
+			// aapt resource value: 0x7f050077
+			public const int str_job_end = 2131034231;
+			
+			// aapt resource value: 0x7f050078
+			public const int str_accept_order = 2131034232;
+			
+			// aapt resource value: 0x7f050079
+			public const int str_login = 2131034233;
+			
+			// aapt resource value: 0x7f05007a
+			public const int str_login_wait = 2131034234;
+			
+			// aapt resource value: 0x7f05007b
+			public const int str_yes = 2131034235;
+			
+			// aapt resource value: 0x7f05007c
+			public const int str_no = 2131034236;
+			
+			// aapt resource value: 0x7f05007d
+			public const int str_done = 2131034237;
+			
+			// aapt resource value: 0x7f05007e
+			public const int str_cancel = 2131034238;
+			
+			// aapt resource value: 0x7f05007f
+			public const int str_abort = 2131034239;
+			
+			// aapt resource value: 0x7f050080
+			public const int str_print = 2131034240;
+			
+			// aapt resource value: 0x7f050081
+			public const int str_break_on = 2131034241;
+			
+			// aapt resource value: 0x7f050082
+			public const int str_break_off = 2131034242;
+			
+			// aapt resource value: 0x7f050083
+			public const int str_street_pickup = 2131034243;
+			
+			// aapt resource value: 0x7f050084
+			public const int str_street_pickup_start = 2131034244;
+			
+			// aapt resource value: 0x7f050085
+			public const int str_navigate = 2131034245;
+			
+			// aapt resource value: 0x7f050086
+			public const int str_navigate_choose = 2131034246;
+			
+			// aapt resource value: 0x7f050087
+			public const int str_navigate_delivery = 2131034247;
+			
+			// aapt resource value: 0x7f050088
+			public const int str_navigate_pickup = 2131034248;
+			
+			// aapt resource value: 0x7f050089
+			public const int str_new_order = 2131034249;
+			
+			// aapt resource value: 0x7f05008a
+			public const int str_reject = 2131034250;
+			
+			// aapt resource value: 0x7f05008b
+			public const int str_reject2 = 2131034251;
+			
+			// aapt resource value: 0x7f05008c
+			public const int str_accept = 2131034252;
+			
+			// aapt resource value: 0x7f05008d
+			public const int str_info_pickup = 2131034253;
+			
+			// aapt resource value: 0x7f05008e
+			public const int str_delete = 2131034254;
+			
+			// aapt resource value: 0x7f05008f
+			public const int str_clear_history = 2131034255;
+			
+			// aapt resource value: 0x7f050090
+			public const int str_clear_history2 = 2131034256;
+			
+			// aapt resource value: 0x7f050091
+			public const int str_clear_history_done = 2131034257;
+			
+			// aapt resource value: 0x7f050092
+			public const int str_loading = 2131034258;
+			
+			// aapt resource value: 0x7f050093
+			public const int str_loading2 = 2131034259;
+			
+			// aapt resource value: 0x7f050094
+			public const int str_not_logged_in = 2131034260;
+			
+			// aapt resource value: 0x7f050095
+			public const int str_not_logged_in2 = 2131034261;
+			
+			// aapt resource value: 0x7f050096
+			public const int str_free = 2131034262;
+			
+			// aapt resource value: 0x7f050097
+			public const int str_busy = 2131034263;
+			
+			// aapt resource value: 0x7f050098
+			public const int str_break = 2131034264;
+			
+			// aapt resource value: 0x7f050099
+			public const int str_soft_busy = 2131034265;
+			
+			// aapt resource value: 0x7f05009a
+			public const int str_blocked = 2131034266;
+			
+			// aapt resource value: 0x7f05009b
+			public const int str_preline = 2131034267;
+			
+			// aapt resource value: 0x7f05009c
+			public const int str_loading_test_app = 2131034268;
+			
+			// aapt resource value: 0x7f05009d
+			public const int str_update_error = 2131034269;
+			
+			// aapt resource value: 0x7f05009e
+			public const int str_bestillningsnr2 = 2131034270;
+			
+			// aapt resource value: 0x7f05009f
+			public const int str_betalsatt = 2131034271;
+			
+			// aapt resource value: 0x7f0500a0
+			public const int str_betalsatt_access = 2131034272;
+			
+			// aapt resource value: 0x7f0500a1
+			public const int str_betalsatt_access_contact = 2131034273;
+			
+			// aapt resource value: 0x7f0500a2
+			public const int str_betalsatt_cash = 2131034274;
+			
+			// aapt resource value: 0x7f0500a3
+			public const int str_betalsatt_contact = 2131034275;
+			
+			// aapt resource value: 0x7f0500a4
+			public const int str_ej_pabörjad = 2131034276;
+			
+			// aapt resource value: 0x7f0500a5
+			public const int str_pabörjad = 2131034277;
+			
+			// aapt resource value: 0x7f0500a6
+			public const int str_slut = 2131034278;
+			
+			// aapt resource value: 0x7f0500a7
+			public const int str_flera_pa_samma_turtext = 2131034279;
+			
+			// aapt resource value: 0x7f0500a8
+			public const int str_gatupphamtning = 2131034280;
+			
+			// aapt resource value: 0x7f0500a9
+			public const int str_kommentar = 2131034281;
+			
+			// aapt resource value: 0x7f0500aa
+			public const int str_kommentar2 = 2131034282;
+			
+			// aapt resource value: 0x7f0500ab
+			public const int str_korrigeringav = 2131034283;
+			
+			// aapt resource value: 0x7f0500ac
+			public const int str_kundnr2 = 2131034284;
+			
+			// aapt resource value: 0x7f0500ad
+			public const int str_ordertid = 2131034285;
+			
+			// aapt resource value: 0x7f0500ae
+			public const int str_pris = 2131034286;
+			
+			// aapt resource value: 0x7f0500af
+			public const int str_priser_exkmoms = 2131034287;
+			
+			// aapt resource value: 0x7f0500b0
+			public const int str_simulering = 2131034288;
+			
+			// aapt resource value: 0x7f0500b1
+			public const int str_turtext = 2131034289;
+			
+			// aapt resource value: 0x7f0500b2
+			public const int str_uppdaterad = 2131034290;
+
 			static String() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}
 			
 			private String() {
+			}
+		}
+		
+		public partial class Menu {
+			
+			// aapt resource value: 0x7f080000
+			public const int itemlayout = 2131230720;
+			
+			static Menu() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Menu() {
 			}
 		}
 	}

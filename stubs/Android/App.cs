@@ -183,7 +183,7 @@ namespace Android.App
 
 		internal virtual IEnumerable<View> Views { get { yield break; } }
 
-		internal virtual string Describe () { return "dialog"; }
+		internal virtual string Describe () { return ""; }
 
 		public View FindViewById (int id)
 		{
@@ -242,7 +242,7 @@ namespace Android.App
 
 		internal override string Describe ()
 		{
-			return string.Format ("dialog \"{0}\" {1}", Title, string.Join (" ", Buttons.Values.Where (b => b.Visibility == ViewStates.Visible).Select (b => "[" + b.Text + "]")));
+			return string.Format ("{0}{1}", Title == "" ? "" : "\"" + Title + "\" ", string.Join (" ", Buttons.Values.Where (b => b.Visibility == ViewStates.Visible).Select (b => "[" + b.Text + "]")));
 		}
 
 		public Button GetButton (int whichButton)

@@ -244,7 +244,8 @@ namespace Android.Runtime
 		internal void ShowDialog (Dialog dialog)
 		{
 			_dialogs.Add (dialog);
-			Event ("dialog", dialog.Describe () + (dialog is AlertDialog ? " " + Row (((AlertDialog)dialog).Views.FirstOrDefault () as TextView) : ""));
+			var message = dialog is AlertDialog ? Row (((AlertDialog)dialog).Views.FirstOrDefault () as TextView) : "";
+			Event ("dialog", (dialog.Describe () + " " + message).Trim ());
 		}
 
 		internal void HideDialog (Dialog dialog)
@@ -370,9 +371,11 @@ namespace Android.Runtime
 			case "menu": Menu (top, words.Length > 1 ? words[1] : null); break;
 			case "dialog": DialogButton (line.Substring (6).Trim ()); break;
 			case "gps": Gps (double.Parse (words[1], System.Globalization.CultureInfo.InvariantCulture), double.Parse (Arg (words), System.Globalization.CultureInfo.InvariantCulture)); break;
+			case "fling": Touch (top, 400, words.Length > 1 && words[1] == "up" ? 100 : 700); break;
+			case "doubletap": Touch (top, 400, 400); Touch (top, 400, 400); break;
 			case "back": Back (top); break;
 			case "quit": Quit (); break;
-			default: Print ("commands: screen, text <id> <value>, done <id>, click <id>, select <id> <n>, tab <n>, menu [<id>], dialog <button>, gps <lat> <lon>, back, quit"); break;
+			default: Print ("commands: screen, text <id> <value>, done <id>, click <id>, select <id> <n>, tab <n>, menu [<id>], dialog <button>, gps <lat> <lon>, fling up|down, doubletap, back, quit"); break;
 			}
 		}
 
@@ -437,6 +440,25 @@ namespace Android.Runtime
 				listener.OnLocationChanged (new Location (LocationManager.GpsProvider) { Latitude = latitude, Longitude = longitude });
 		}
 
+		// A stroke of the finger from y0 to y1 in 100 ms on the first web page shown.
+		void Touch (Activity top, float y0, float y1)
+		{
+			var view = Shown (top.Content).OfType<Android.Webkit.WebView> ().FirstOrDefault ();
+			if (view == null)
+			{
+				Print ("no web page shown");
+				return;
+			}
+			long now = Java.Lang.JavaSystem.CurrentTimeMillis ();
+			view.OnTouchEvent (new MotionEvent (MotionEventActions.Down, 200, y0, now));
+			view.OnTouchEvent (new MotionEvent (MotionEventActions.Up, 200, y1, now + 100));
+		}
+
+		static IEnumerable<View> Shown (View view)
+		{
+			return view == null ? Enumerable.Empty<View> () : new[] { view }.Concat (view.Shown.SelectMany (Shown));
+		}
+
 		void Back (Activity top)
 		{
 			var dialog = _dialogs.LastOrDefault ();
@@ -470,7 +492,7 @@ namespace Android.Runtime
 			foreach (var dialog in _dialogs)
 			{
 				var alert = dialog as AlertDialog;
-				sb.AppendLine (dialog.Describe ());
+				sb.AppendLine ("dialog " + dialog.Describe ());
 				foreach (var view in alert == null ? Enumerable.Empty<View> () : alert.Views.Where (v => !alert.Buttons.Values.Contains (v)))
 					Walk (view, sb, "  ");
 			}

@@ -57,6 +57,8 @@ namespace Android.Views
 
 		public void SetBackgroundColor (Android.Graphics.Color color) { Background = color; }
 
+		public virtual bool OnTouchEvent (MotionEvent e) { return false; }
+
 		public virtual View FindViewById (int id)
 		{
 			return Id == id ? this : null;
@@ -90,6 +92,79 @@ namespace Android.Views
 		}
 
 		internal override IEnumerable<View> Shown { get { return Children; } }
+	}
+
+	public enum MotionEventActions { Down = 0, Up = 1 }
+
+	public class MotionEvent : Java.Lang.Object
+	{
+		readonly float _x, _y;
+
+		internal MotionEvent (MotionEventActions action, float x, float y, long eventTime)
+		{
+			Action = action;
+			_x = x;
+			_y = y;
+			EventTime = eventTime;
+		}
+
+		public MotionEventActions Action { get; private set; }
+
+		public long EventTime { get; private set; }
+
+		public float GetX () { return _x; }
+
+		public float GetY () { return _y; }
+	}
+
+	// Turns a view's touches into flings (a fast stroke) and double taps (two taps within 300 ms).
+	public class GestureDetector : Java.Lang.Object
+	{
+		readonly IOnGestureListener _listener;
+		MotionEvent _down, _lastTap;
+
+		public GestureDetector (IOnGestureListener listener) { _listener = listener; }
+
+		public bool OnTouchEvent (MotionEvent e)
+		{
+			if (e.Action == MotionEventActions.Down)
+			{
+				var doubleTap = _listener as IOnDoubleTapListener;
+				_down = e;
+				if (_lastTap != null && e.EventTime - _lastTap.EventTime < 300 && doubleTap != null)
+				{
+					_lastTap = null;
+					return doubleTap.OnDoubleTap (e);
+				}
+				return _listener.OnDown (e);
+			}
+			if (_down == null)
+				return false;
+			float dx = e.GetX () - _down.GetX (), dy = e.GetY () - _down.GetY ();
+			float seconds = Math.Max (1, e.EventTime - _down.EventTime) / 1000f;
+			_lastTap = Math.Abs (dx) < 10 && Math.Abs (dy) < 10 ? e : null;
+			return _lastTap == null && _listener.OnFling (_down, e, dx / seconds, dy / seconds);
+		}
+
+		public interface IOnGestureListener
+		{
+			bool OnDown (MotionEvent e);
+			bool OnFling (MotionEvent e1, MotionEvent e2, float velocityX, float velocityY);
+		}
+
+		public interface IOnDoubleTapListener
+		{
+			bool OnDoubleTap (MotionEvent e);
+		}
+
+		public class SimpleOnGestureListener : Java.Lang.Object, IOnGestureListener, IOnDoubleTapListener
+		{
+			public virtual bool OnDown (MotionEvent e) { return false; }
+
+			public virtual bool OnFling (MotionEvent e1, MotionEvent e2, float velocityX, float velocityY) { return false; }
+
+			public virtual bool OnDoubleTap (MotionEvent e) { return false; }
+		}
 	}
 
 	public class LayoutInflater : Java.Lang.Object

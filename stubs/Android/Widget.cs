@@ -184,7 +184,7 @@ namespace Android.Widget
 		internal IEnumerable<string> Rows ()
 		{
 			for (int i = 0; Items != null && i < Items.Count; i++)
-				yield return string.Join (" | ", Texts (Items.GetView (i, null, this)).Where (t => t != ""));
+				yield return string.Join (" | ", Texts (Items.GetView (i, null, this)).Where (t => t != "")).Replace ("\n", " ");
 		}
 
 		static IEnumerable<string> Texts (View v)

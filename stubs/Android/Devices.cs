@@ -61,7 +61,8 @@ namespace Android.Webkit
 		internal override string Describe ()
 		{
 			var text = Regex.Replace (_html, "<(script|style)[^>]*>.*?</\\1>", "", RegexOptions.Singleline | RegexOptions.IgnoreCase);
-			text = Regex.Replace (text, "<br\\s*/?>", "\n", RegexOptions.IgnoreCase);
+			text = Regex.Replace (text, "<br\\s*/?>|</(tr|p|div|footer|h\\d)>", "\n", RegexOptions.IgnoreCase);
+			text = Regex.Replace (text, "</t[dh]>", " ", RegexOptions.IgnoreCase);
 			text = System.Net.WebUtility.HtmlDecode (Regex.Replace (Regex.Replace (text, "<!DOCTYPE[^>]*>|\r|\n(?=\n)", ""), "<[^>]*>", ""));
 			var lines = text.Split ('\n').Select (l => l.Trim ()).Where (l => l != "");
 			return string.Concat (lines.Select (l => "\n    " + l)) + (Background.HasValue ? "\n    (background " + Background + ")" : "");

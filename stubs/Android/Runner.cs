@@ -151,6 +151,7 @@ namespace Android.Runtime
 			ExitCode = status;
 			Event ("exit", status.ToString ());
 			Ended.Set ();
+			_queue.Add (() => { });
 		}
 
 		void Print (string text)
@@ -492,7 +493,7 @@ namespace Android.Runtime
 			foreach (var dialog in _dialogs)
 			{
 				var alert = dialog as AlertDialog;
-				sb.AppendLine ("dialog " + dialog.Describe ());
+				sb.AppendLine (("dialog " + dialog.Describe ()).TrimEnd ());
 				foreach (var view in alert == null ? Enumerable.Empty<View> () : alert.Views.Where (v => !alert.Buttons.Values.Contains (v)))
 					Walk (view, sb, "  ");
 			}

@@ -1,5 +1,4 @@
-// Stand-in for Android.Content, Android.Content.PM and Android.Content.Res: the context, intents, shared preferences
-// (kept in files), the app's resources and assets (read from the app's own files through the Runner).
+// Stand-in for Android.Content(.PM, .Res): context, intents, shared preferences kept in files, the app's resources and assets.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,5 +1,4 @@
-// Stand-in for Android.Webkit, Android.Bluetooth (paired devices are loopback TCP ports), Android.Locations (one "gps"
-// provider fed by the Runner), Android.Media and Android.Net.
+// Stand-in for Android.Webkit, Android.Bluetooth (loopback TCP), Android.Locations (one "gps" provider), Android.Media, Android.Net.
 using System;
 using System.Collections.Generic;
 using System.IO;

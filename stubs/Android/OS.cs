@@ -1,5 +1,4 @@
-// Stand-in for Android.OS, Android.Util, Android.Graphics, Android.Runtime.ResourceIdManager, the platform's Android.Resource
-// ids and the namespaces the app only imports (Android.Preferences, Android.Database(.Sqlite), Android.Net.Http).
+// Stand-in for Android.OS, Android.Util, Android.Graphics, Android.Runtime, the platform Android.Resource ids and import-only namespaces.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,5 +1,4 @@
-// Stand-in for the Android device that hosts the app: starts its activities, runs their UI thread, holds the app's
-// resource files, its data folder, the paired Bluetooth devices and the GPS, and takes a person's input as typed lines.
+// Stand-in for the Android device hosting the app: activities, UI thread, resources, data folder, Bluetooth, GPS, typed input.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -390,7 +389,7 @@ namespace Android.Runtime
 			int id;
 			View view = null;
 			if (words.Length > 1 && _ids.TryGetValue ("id/" + words[1], out id))
-				view = _dialogs.AsEnumerable ().Reverse ().Select (d => d.FindViewById (id)).FirstOrDefault (v => v != null) ?? Top.FindViewById<View> (id);
+				view = _dialogs.Count > 0 ? _dialogs.Last ().FindViewById (id) : Top.FindViewById<View> (id);
 			if (view == null || !view.Enabled || view.Visibility != ViewStates.Visible || !(view is T))
 			{
 				Print ("no " + (view == null ? "" : "usable ") + "view " + (words.Length > 1 ? words[1] : ""));

@@ -1,5 +1,4 @@
-// Stand-in for Android.Views and Android.Views.InputMethods: views that keep their state, the inflater that builds the
-// app's own layout files, the options menu read from its menu file, the window.
+// Stand-in for Android.Views(.InputMethods): views keeping their state, gestures, the layout inflater, the options menu, the window.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -363,7 +363,7 @@ namespace Android.Runtime
 			switch (words[0])
 			{
 			case "screen": Print (Screen (top)); break;
-			case "text": Find<View> (words).Let (v => { if (v is NumberPicker) ((NumberPicker)v).Value = int.Parse (Arg (words)); else ((TextView)v).Text = Arg (words); }); break;
+			case "text": Find<EditText> (words).Let (v => v.Text = Arg (words)); break;
 			case "done": Find<TextView> (words).Let (v => v.OnEditorAction (Android.Views.InputMethods.ImeAction.Done)); break;
 			case "click": Find<View> (words).Let (v => v.PerformClick ()); break;
 			case "select": Find<View> (words).Let (v => Select (v, int.Parse (Arg (words)))); break;
@@ -510,7 +510,7 @@ namespace Android.Runtime
 			if (name != null || (described != "" && described != "\"\""))
 			{
 				var state = (view.Enabled ? "" : " disabled") + (view.Visibility == ViewStates.Visible ? "" : " " + view.Visibility.ToString ().ToLowerInvariant ());
-				sb.AppendLine (indent + (name ?? "-") + " " + view.GetType ().Name + " " + described + state);
+				sb.AppendLine ((indent + (name ?? "-") + " " + view.GetType ().Name + " " + described + state).TrimEnd ());
 			}
 			foreach (var child in view.Shown)
 				Walk (child, sb, indent);

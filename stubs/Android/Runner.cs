@@ -53,7 +53,6 @@ namespace Android.Runtime
 		{
 			DataDir = Path.GetFullPath (dataDir);
 			_out = output;
-			Encoding.RegisterProvider (CodePagesEncodingProvider.Instance);
 		}
 
 		// Options: --data DIR, --pref Key=Value (saved in "DriverApp.preferences"), --paired Name=Address=Port.

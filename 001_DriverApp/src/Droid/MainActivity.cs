@@ -129,6 +129,7 @@ namespace driverApp
 
 		protected override void OnCreate ( Bundle bundle )
 		{
+			System.Text.Encoding.RegisterProvider (System.Text.CodePagesEncodingProvider.Instance);
 			var timezone = Resources.Configuration.Locale;
 
 

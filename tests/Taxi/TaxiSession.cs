@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Android.Runtime;
+using driverApp;
+using TaxiServers;
+
+namespace DriverApp.Tests.Taxi
+{
+	// The taxi app started on the runner with the TTDS and web API stand-ins on loopback, as the README starts them.
+	public class TaxiSession : IDisposable
+	{
+		protected readonly string Dir = Directory.CreateTempSubdirectory ("taxi").FullName;
+		readonly string _cwd = Directory.GetCurrentDirectory ();
+		protected TtdsServer Ttds;
+		protected WebApiServer Web;
+		protected Runner App;
+
+		protected static string RepoFile (string path)
+		{
+			var dir = new DirectoryInfo (AppContext.BaseDirectory);
+			while (!File.Exists (Path.Combine (dir.FullName, "DriverApp.sln")))
+				dir = dir.Parent;
+			return Path.Combine (dir.FullName, path);
+		}
+
+		// Starts the stand-ins and the app; args are more runner options (--pref Key=Value, --paired Name=Address=Port).
+		protected void Start (params string[] args)
+		{
+			string web = Path.Combine (Dir, "web");
+			Directory.CreateDirectory (web);
+			foreach (var f in Directory.GetFiles (RepoFile ("stubs/TaxiServers/web")))
+				File.Copy (f, Path.Combine (web, Path.GetFileName (f)));
+			Ttds = new TtdsServer (Path.Combine (web, "drivers.txt"));
+			Ttds.Start ();
+			var config = File.ReadAllLines (Path.Combine (web, "config.txt"));
+			config[6] = (Ttds.Port - 1).ToString ();
+			File.WriteAllLines (Path.Combine (web, "config.txt"), config);
+			Web = new WebApiServer (web);
+			Web.Start ();
+			string url = "http://127.0.0.1:" + Web.Port;
+			var all = new List<string> { "--data", Path.Combine (Dir, "app"), "--pref", "WebServer=" + url,
+				"--pref", "UpdateCheckUrl=" + url + "/store/apps/details?id=driverApp.driverApp",
+				"--pref", "UpdateUrl=" + url + "/dl/android/driverApp.test.apk" };
+			all.AddRange (args);
+			App = Runner.FromArgs (all.ToArray (), TextWriter.Null);
+			App.Start (typeof (MainActivity));
+		}
+
+		// Types a line; returns what the app printed meanwhile.
+		protected string Run (string line)
+		{
+			int start = App.Transcript.Length;
+			App.Run (line);
+			return App.Transcript.Substring (start);
+		}
+
+		// Waits until the app has printed text (after the transcript position from), as the app's timer runs.
+		protected bool WaitFor (string text, int from = 0, int timeoutMs = 15000)
+		{
+			var clock = Stopwatch.StartNew ();
+			while (App.Transcript.IndexOf (text, from, StringComparison.Ordinal) < 0)
+			{
+				if (clock.ElapsedMilliseconds > timeoutMs || App.HasEnded)
+					return false;
+				Thread.Sleep (100);
+			}
+			return true;
+		}
+
+		// Logs car 101, driver 7 in through the login tab, as a person does.
+		protected void Login (string password = "1234")
+		{
+			Run ("text editTextCar 101");
+			Run ("text editTextDriver 7");
+			Run ("text editTextPassword " + password);
+			Run ("text editTextSystemId 1000123");
+			int from = App.Transcript.Length;
+			Run ("click buttonAuthenticate");
+			if (password == "1234" && !WaitFor ("toast: Login Ok!", from))
+				throw new TimeoutException ("no login\n" + App.Transcript);
+		}
+
+		public virtual void Dispose ()
+		{
+			if (App != null)
+				App.Run ("quit");
+			Ttds?.Stop ();
+			Web?.Stop ();
+			Directory.SetCurrentDirectory (_cwd);
+			Directory.Delete (Dir, true);
+		}
+	}
+}

@@ -50,6 +50,19 @@ namespace DriverApp.Tests.Taxi
 			App.Start (typeof (MainActivity));
 		}
 
+		// An order line (T3) as the dispatch server sends it: 36 fields; [1] id, [4] order time, [16] price, [17] payment,
+		// [18..21] pickup and delivery position, [28] ftj flag (3 = Planet line), [29] pass, [30] tur, [32] message, [35] car.
+		protected static string Order (string id, string car = "101", long ftj = 0, string pass = "1", string time = "2026-12-10 10:00",
+			string price = "250.00", string payment = "1", string text = "Storgatan 1 - Centralen", string message = "0")
+		{
+			var f = Enumerable.Repeat ("", 36).ToArray ();
+			f[0] = "T3"; f[1] = "T" + id; f[3] = "55" + id; f[4] = time; f[7] = time; f[8] = "Ring på"; f[9] = "Kund 1";
+			f[13] = text; f[15] = "Hämtning"; f[16] = price; f[17] = payment;
+			f[18] = "59.3293"; f[19] = "18.0686"; f[20] = "59.3300"; f[21] = "18.0580";
+			f[28] = ftj.ToString (); f[29] = pass; f[30] = "1"; f[32] = message; f[35] = car;
+			return string.Join (";;", f);
+		}
+
 		// Types a line; returns what the app printed meanwhile.
 		protected string Run (string line)
 		{

@@ -2641,8 +2641,8 @@ namespace driverApp
 					_cd._strMD5Zones = md;
 				}
 
-				var md_Tariffs = _tariffs.FetchMD5 (_cd._SystemId, _strVersion);
-				if (md_Tariffs != _cd._strMD5Zones)
+				var md_Tariffs = _tariffs._strMD5;
+				if (md_Tariffs != _tariffs.FetchMD5 (_cd._SystemId, _strVersion))
 				{
 					bFetchTariffs = true;
 				}
@@ -3209,7 +3209,7 @@ namespace driverApp
 
                             var appVersion = _strVersion.Replace(".", ",");
 
-                            if (float.Parse(_googlePlayVersion) > float.Parse(appVersion))
+                            if (float.Parse(_googlePlayVersion, new CultureInfo("sv-SE")) > float.Parse(appVersion, new CultureInfo("sv-SE")))
                             {
                                 RunOnUiThread(() => { Toast.MakeText(this, "A new version is available on google play " + _googlePlayVersion, ToastLength.Long).Show(); });
                             }

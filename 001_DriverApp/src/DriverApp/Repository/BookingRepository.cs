@@ -1151,7 +1151,7 @@ namespace driverApp
 					string dat = words [3].Substring (0, 19);
 					string text = words [3];
 
-					lret = long.Parse (tur);
+					lret = long.Parse (tur.TrimStart ('T'));
 
 					//Message FLAG
 					int node = 0;

@@ -60,6 +60,7 @@ namespace TaxiServers
                     Console.WriteLine("-> " + answer);
                 }
             }
+            Received("(closed)");
         }
     }
 }

@@ -2377,7 +2377,7 @@ namespace driverApp
 
 							if (strArray2[0] == "T3" || strArray2[0] == "D3")
 							{
-								if (nLen2 >= 29)
+								if (nLen2 >= 33)
 								{
 									string strWrongCarId = strCmdArr[1];
 									if (strWrongCarId [0] == 'T' || strWrongCarId[0] == 'D')

@@ -7,7 +7,7 @@ namespace DriverApp.Tests.Taxi
 {
 	// The info tab (zone names from the web API, counts from the dispatch server), the zones and tariffs fetch, the update check and test update.
 	[Collection ("taxi start")]
-	public class InfoTests : TaxiSession
+	public class InfoTests : JobSession
 	{
 		// How often the app fetched the zones and the tariffs whole (mini=True) since the last call.
 		string Fetched ()
@@ -41,7 +41,7 @@ namespace DriverApp.Tests.Taxi
 			Run ("select SpinnerTimeScale 6");
 			Assert.NotNull (Ttds.WaitFor ("05;;101;;90;;1"));
 			Ttds.Send ("S5;;12:2:3 bilar;;14:0:1 bil;;21:1:0;;");
-			Assert.Contains ("    0: [12] Centrum | 2 | 3 bilar\n    1: [14] Södermalm | 0 | 1 bil\n    2: [21] Arlanda | 1 | 0\n", Screen ("2: [21]"));
+			Screen ("    0: [12] Centrum | 2 | 3 bilar\n    1: [14] Södermalm | 0 | 1 bil\n    2: [21] Arlanda | 1 | 0\n");
 		}
 
 		// Zones are fetched at every login and again when their md5 changed; tariffs when theirs changed.

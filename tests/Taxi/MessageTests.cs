@@ -7,7 +7,7 @@ namespace DriverApp.Tests.Taxi
 {
 	// Lines from the dispatch server: messages (V2), withdrawn orders (TX) and soft busy (S1).
 	[Collection ("taxi start")]
-	public class MessageTests : TaxiSession
+	public class MessageTests : JobSession
 	{
 		[Fact]
 		public void ShowsAMessageAndAsksToConfirmANodeMessage ()
@@ -16,7 +16,7 @@ namespace DriverApp.Tests.Taxi
 			Login ();
 			Run ("tab 1");
 			Ttds.Send ("V2;;T609;;1052;;2026-12-10 10:15:00__Till alla bilar__Halka på Essingeleden");
-			Assert.Contains ("    Till alla bilar\n    Halka på Essingeleden\n", Screen ("Halka på Essingeleden"));
+			Screen ("    Till alla bilar\n    Halka på Essingeleden\n");
 			Assert.Contains ("<entry name=\"LastMessageId\">609</entry>", File.ReadAllText (Path.Combine (Dir, "app", "shared_prefs", "DriverApp.preferences.xml")));
 
 			int from = App.Transcript.Length;
@@ -32,10 +32,8 @@ namespace DriverApp.Tests.Taxi
 		{
 			Start ();
 			Login ();
+			AcceptOrder ("1002");
 			int from = App.Transcript.Length;
-			Ttds.Send (Order ("1002"));
-			Assert.True (WaitFor ("dialog: \"Ny order\"", from), App.Transcript);
-			Run ("dialog Klar");
 			Ttds.Send ("TX;;1002");
 			Assert.True (WaitFor ("dialog: \"Order borttagen\" [Ok]", from), App.Transcript);
 			Assert.Contains ("\"Id:\\n1002\\nBeställningsnr:\\n551002\\n", App.Transcript.Replace ("\r", ""));
@@ -55,7 +53,7 @@ namespace DriverApp.Tests.Taxi
 			Screen ("schedule_digital_clock TextView \"Mjukt upptagen\"");
 			Assert.StartsWith ("54;;101;;1234;;-1;;1;;", Ttds.WaitFor ("54;;"));
 			Ttds.Send ("S1;;101;;0;;0");
-			Assert.Contains ("schedule_digital_clock TextView \"Ledig\"", Screen ("\"Ledig\""));
+			Screen ("schedule_digital_clock TextView \"Ledig\"");
 		}
 
 		// V2 lines: fewer than four fields are no message; a message with no node is shown once and stored nowhere;

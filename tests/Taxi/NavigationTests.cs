@@ -4,14 +4,11 @@ namespace DriverApp.Tests.Taxi
 {
 	// The booking tab's jobs: Planet's next node and node navigation, navigation to pickup or delivery, browsing, history.
 	[Collection ("taxi start")]
-	public class NavigationTests : TaxiSession
+	public class NavigationTests : JobSession
 	{
-		// Sends an order and accepts it in the dialog that it opens.
 		void Accept (string order)
 		{
-			int from = App.Transcript.Length;
-			Ttds.Send (order);
-			Assert.True (WaitFor ("dialog: \"Ny order\" [Klar]", from), App.Transcript);
+			SendOrder (order);
 			Run ("dialog Klar");
 		}
 
@@ -43,7 +40,7 @@ namespace DriverApp.Tests.Taxi
 		{
 			Start ();
 			Login ();
-			Accept (Order ("1002"));
+			AcceptOrder ("1002");
 			Assert.Contains ("dialog: \"Navigera\" [Till lämning] [Till hämtning]", Run ("click buttonNavigate"));
 			Assert.Contains ("intent: android.intent.action.VIEW google.navigation:q=59.3293,18.0686", Run ("dialog Till hämtning"));
 			Run ("click buttonNavigate");

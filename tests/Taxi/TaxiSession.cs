@@ -84,16 +84,6 @@ namespace DriverApp.Tests.Taxi
 			return true;
 		}
 
-		// Types "screen" until the screen shows text (the app handles one server line a second); returns the last screen.
-		protected string Screen (string text, int timeoutMs = 15000)
-		{
-			var clock = Stopwatch.StartNew ();
-			string screen;
-			while (!(screen = Run ("screen")).Contains (text) && clock.ElapsedMilliseconds < timeoutMs && !App.HasEnded)
-				Thread.Sleep (200);
-			return screen;
-		}
-
 		// Logs car 101, driver 7 in through the login tab, as a person does.
 		protected void Login (string password = "1234")
 		{

@@ -36,7 +36,7 @@ namespace DriverApp.Tests.Taxi
 		}
 
 		[Fact]
-		public void NavigatesToThePickupOrTheDelivery ()
+		public void OrderNavigatesToPickupOrDeliveryAndTheMenuAsksForTheNextNode ()
 		{
 			Start ();
 			Login ();
@@ -45,6 +45,10 @@ namespace DriverApp.Tests.Taxi
 			Assert.Contains ("intent: android.intent.action.VIEW google.navigation:q=59.3293,18.0686", Run ("dialog Till hämtning"));
 			Run ("click buttonNavigate");
 			Assert.Contains ("intent: android.intent.action.VIEW google.navigation:q=59.33,18.058", Run ("dialog Till lämning"));
+
+			Run ("doubletap");
+			Run ("click buttonStartEnd");
+			Assert.NotNull (Ttds.WaitFor ("PL;;101;;4000"));
 		}
 
 		[Fact]

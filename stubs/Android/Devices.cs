@@ -112,6 +112,7 @@ namespace Android.Bluetooth
 	{
 		readonly BluetoothDevice _device;
 		TcpClient _client;
+		RfcommStream _stream;
 
 		internal BluetoothSocket (BluetoothDevice device) { _device = device; }
 
@@ -123,7 +124,24 @@ namespace Android.Bluetooth
 		{
 			if (_client == null)
 				throw new Java.Lang.Exception ("IOException: socket not connected");
-			return _client.GetStream ();
+			return _stream ?? (_stream = new RfcommStream (_client.Client));
+		}
+
+		// As on Android, a read on a link that the device has closed throws IOException rather than returning 0.
+		class RfcommStream : NetworkStream
+		{
+			public RfcommStream (Socket socket) : base (socket, false) { }
+
+			public override int Read (byte[] buffer, int offset, int count) { return Closed (base.Read (buffer, offset, count), count); }
+
+			public override int EndRead (IAsyncResult asyncResult) { return Closed (base.EndRead (asyncResult), 1); }
+
+			static int Closed (int n, int count)
+			{
+				if (n == 0 && count > 0)
+					throw new IOException ("bt socket closed, read return: -1");
+				return n;
+			}
 		}
 
 		public void Connect ()
@@ -145,6 +163,7 @@ namespace Android.Bluetooth
 			if (_client != null)
 				_client.Close ();
 			_client = null;
+			_stream = null;
 		}
 	}
 }

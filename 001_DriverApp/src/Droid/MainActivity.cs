@@ -102,6 +102,7 @@ namespace driverApp
 		private Booking _book = new Booking();
 		private int m_TimerCounter = 0;
 		private string _strLastCommand = "";
+		private string _strPrintText = "";
 
 		private int state = (int)State.UNKNOWN;
 		private int old_state = (int)State.UNKNOWN;
@@ -1089,6 +1090,7 @@ namespace driverApp
 		{
 			if (_cd._PrinterAdress == "")
 			{
+				_strPrintText = text;
 				Intent serverIntent = new Intent(this, typeof(DeviceListActivity));
 				StartActivityForResult(serverIntent, REQUEST_CONNECT_DEVICE);
 				return;
@@ -2151,7 +2153,7 @@ namespace driverApp
 					if (resultCode == Result.Ok) {
 						_cd._PrinterAdress = data.Extras.GetString("device_address");
 						_cd.SavePreferences ();
-						Print (); 
+						if (_strPrintText != "") DoPrint (_strPrintText);
 					}
 					break;
 				}

@@ -692,12 +692,12 @@ namespace driverApp
                 nValue -= (256 * 256 * 256);
             }
 
-            long e = nValue / (256 * 256);
+            long e = nValue / (256 * 256) % 256;
             if (e > 1)
             {
                 nValue -= (256 * 256);
             }
-            long c = nValue / 256;
+            long c = nValue / 256 % 256;
             long b = nValue % 256;
 
             string str = "";

@@ -1,0 +1,66 @@
+using System.Linq;
+using TaxiServers;
+using Xunit;
+
+namespace DriverApp.Tests.Taxi
+{
+	// The Bluetooth printer jobs, with the printer simulator paired to the app as the README pairs it; car 880 has the test menu.
+	[Collection ("taxi start")]
+	public class PrinterTests : TaxiSession
+	{
+		readonly PrinterSimulator _printer = new PrinterSimulator ();
+
+		void StartLoggedIn ()
+		{
+			_printer.Start ();
+			Start ("--pref", "PrinterId=1", "--paired", "WOOSIM=00:11:22:33:44:55=" + _printer.Port,
+				"--pref", "Car=880", "--pref", "Driver=12", "--pref", "Password=5678", "--pref", "SystemId=1000123");
+			int from = App.Transcript.Length;
+			Run ("click buttonAuthenticate");
+			Assert.True (WaitFor ("toast: Login Ok!", from));
+		}
+
+		public override void Dispose ()
+		{
+			base.Dispose ();
+			_printer.Stop ();
+		}
+
+		[Fact]
+		public void PicksThePrinterForAReceiptThenPrintsTheBooking ()
+		{
+			StartLoggedIn ();
+			int from = App.Transcript.Length;
+			Ttds.Send (Order ("8801", car: "880"));
+			Assert.True (WaitFor ("dialog: \"Ny order\"", from));
+			Run ("dialog Klar");
+			Run ("click buttonPrint");
+			Assert.Contains ("editTextPrice EditText \"250\"", Run ("screen"));
+			Run ("text editTextPrice 320");
+			Run ("click buttonSaveReceipt");
+			Assert.Contains ("paired_devices ListView \n    0: WOOSIM 00:11:22:33:44:55", Run ("screen"));
+			Run ("select paired_devices 0");
+			string receipt = _printer.WaitFor ("KVITTO - Egenavgift", 15000);
+			Assert.Contains ("Bil   : 880\r\nPass  : 1\r\nFörare: 12\r\n\r\nEgenavgift: 320 SEK\r\n", receipt);
+			Assert.EndsWith ("Taxi Stand-in AB\r\nOrg.no: 556000-0000\r\n\r\n\r\n", receipt);
+
+			Run ("click buttonPrint");
+			Assert.Contains ("toast: Printing done", Run ("click buttonPrintJob"));
+			string booking = _printer.WaitFor ("Id:");
+			Assert.Contains ("8801", booking);
+			Assert.Contains ("Storgatan 1 - Centralen", booking);
+			Assert.DoesNotContain ("<b>", booking);
+		}
+
+		[Fact]
+		public void TestMenuPicksThePrinterThenShowsItsStatus ()
+		{
+			StartLoggedIn ();
+			Run ("tab 0");
+			Assert.Contains ("== DeviceListActivity ==", Run ("menu action_test_digitax") + Run ("screen"));
+			Run ("select paired_devices 0");
+			Assert.Contains ("toast: " + PrinterSimulator.Status + "\x03", Run ("menu action_test_digitax"));
+			Assert.NotNull (_printer.WaitFor ("ESC M D"));
+		}
+	}
+}

@@ -6,7 +6,7 @@ namespace DriverApp.Tests.Taxi
 {
 	// The Bluetooth printer jobs, with the printer simulator paired to the app as the README pairs it; car 880 has the test menu.
 	[Collection ("taxi start")]
-	public class PrinterTests : TaxiSession
+	public class PrinterTests : JobSession
 	{
 		readonly PrinterSimulator _printer = new PrinterSimulator ();
 
@@ -30,9 +30,7 @@ namespace DriverApp.Tests.Taxi
 		public void PicksThePrinterForAReceiptThenPrintsTheBooking ()
 		{
 			StartLoggedIn ();
-			int from = App.Transcript.Length;
-			Ttds.Send (Order ("8801", car: "880"));
-			Assert.True (WaitFor ("dialog: \"Ny order\"", from));
+			SendOrder (Order ("8801", car: "880"));
 			Run ("dialog Klar");
 			Run ("click buttonPrint");
 			Assert.Contains ("editTextPrice EditText \"250\"", Run ("screen"));

@@ -17,7 +17,7 @@ namespace DriverApp.Tests.Taxi
 {
 	// The Digitax F1 jobs (printer type 2), with the taximeter simulator paired to the app as the README pairs it.
 	[Collection ("taxi start")]
-	public class TaximeterTests : TaxiSession
+	public class TaximeterTests : JobSession
 	{
 		const string Address = "00:11:22:33:44:66";
 		readonly DigitaxSimulator _meter = new DigitaxSimulator ();
@@ -40,17 +40,6 @@ namespace DriverApp.Tests.Taxi
 			return _meter.WaitFor (prefix, 15000);
 		}
 
-		// The screen once it shows text (the status bar follows the meter on the app's timer).
-		string Shows (string text)
-		{
-			var clock = Stopwatch.StartNew ();
-			string screen;
-			while (!(screen = Run ("screen")).Contains (text) && clock.ElapsedMilliseconds < 15000)
-				Thread.Sleep (200);
-			Assert.Contains (text, screen);
-			return screen;
-		}
-
 		[Fact]
 		public void PicksTheMeterAtStartShowsItsStateAndClosesTheShiftAtLogout ()
 		{
@@ -58,10 +47,10 @@ namespace DriverApp.Tests.Taxi
 			Assert.Contains ("0: F1 " + Address, Run ("screen"));
 			Run ("select paired_devices 0");
 			Assert.NotNull (Meter ("RG"));
-			Shows ("schedule_digital_clock TextView \"oFF\"");
+			Screen ("schedule_digital_clock TextView \"oFF\"");
 			Login ();
 			Assert.Equal ("OT driver 7", Meter ("OT"));
-			Shows ("schedule_digital_clock TextView \"LEdIG\"");
+			Screen ("schedule_digital_clock TextView \"LEdIG\"");
 
 			Run ("tab 0");
 			Assert.Contains ("dialog: \"Loggga ut\" [Ja] [Nej] \"Vill du avsluta körpasset?\"", Run ("click buttonAuthenticate"));
@@ -74,16 +63,13 @@ namespace DriverApp.Tests.Taxi
 		{
 			StartWithMeter ("--pref", "SerialAdress=" + Address);
 			Login ();
-			int from = App.Transcript.Length;
-			Ttds.Send (Order ("88000123"));
-			Assert.True (WaitFor ("dialog: \"Ny order\"", from));
-			Run ("dialog Klar");
+			AcceptOrder ("88000123");
 			Run ("click buttonStartEnd");
 			Run ("select spinnerDialogTariffType 1");
 			Run ("dialog Start");
 			Assert.Equal ("BT tariff 2", Meter ("BT"));
 			Assert.NotNull (Ttds.WaitFor ("T2;;101;;88000123;;", 15000));
-			Assert.Matches ("schedule_digital_clock TextView \"\\d+\\.\\d\\d t2\"", Shows (" t2\""));
+			Assert.Matches ("schedule_digital_clock TextView \"\\d+\\.\\d\\d t2\"", Screen (" t2\""));
 
 			Run ("click buttonStartEnd");
 			string price = Regex.Match (Run ("screen"), "textViewDialogPrice EditText \"([0-9.]+)\"").Groups[1].Value;

@@ -1,6 +1,7 @@
 // Stand-in for Android.Webkit, Android.Bluetooth (loopback TCP), Android.Locations (one "gps" provider), Android.Media, Android.Net.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.NetworkInformation;
@@ -228,12 +229,22 @@ namespace Android.Locations
 		public string Locality { get; set; }
 	}
 
-	// No geocoding service is reachable: no address is ever found.
+	// Finds the addresses nearest the position in the runner's address list; none when it was given no list.
 	public class Geocoder : Java.Lang.Object
 	{
 		public Geocoder (Context context) { }
 
-		public IList<Address> GetFromLocation (double latitude, double longitude, int maxResults) { return new List<Address> (); }
+		public IList<Address> GetFromLocation (double latitude, double longitude, int maxResults)
+		{
+			string file = Runner.Current.AddressFile;
+			if (file == null)
+				return new List<Address> ();
+			double scale = Math.Cos (latitude * Math.PI / 180);
+			return File.ReadAllLines (file).Select (line => line.Split (';')).Where (f => f.Length == 5)
+				.OrderBy (f => Math.Pow (double.Parse (f[0], CultureInfo.InvariantCulture) - latitude, 2)
+					+ Math.Pow ((double.Parse (f[1], CultureInfo.InvariantCulture) - longitude) * scale, 2))
+				.Take (maxResults).Select (f => new Address { Thoroughfare = f[2], SubThoroughfare = f[3], Locality = f[4] }).ToList ();
+		}
 	}
 }
 

@@ -35,6 +35,7 @@ namespace Android.Runtime
 		public readonly List<string> Events = new List<string> ();
 		public readonly List<BluetoothDevice> Paired = new List<BluetoothDevice> ();
 		public readonly Dictionary<string, string> Preferences = new Dictionary<string, string> ();
+		public string AddressFile { get; set; }
 		public readonly ManualResetEvent Ended = new ManualResetEvent (false);
 		public int ExitCode { get; private set; }
 		public string DataDir { get; private set; }
@@ -55,7 +56,8 @@ namespace Android.Runtime
 			_out = output;
 		}
 
-		// Options: --data DIR, --pref Key=Value (saved in "DriverApp.preferences"), --paired Name=Address=Port.
+		// Options: --data DIR, --pref Key=Value (saved in "DriverApp.preferences"), --paired Name=Address=Port,
+		// --addresses FILE (the Geocoder's addresses, a "lat;lon;street;number;town" a line).
 		public static Runner FromArgs (string[] args, TextWriter output)
 		{
 			int i = Array.IndexOf (args, "--data");
@@ -67,6 +69,8 @@ namespace Android.Runtime
 					runner.Preferences[parts[0]] = string.Join ("=", parts.Skip (1));
 				else if (args[i] == "--paired")
 					runner.Paired.Add (new BluetoothDevice (parts[0], parts[1], int.Parse (parts[2])));
+				else if (args[i] == "--addresses")
+					runner.AddressFile = Path.GetFullPath (args[i + 1]);
 			}
 			return runner;
 		}
@@ -81,6 +85,7 @@ namespace Android.Runtime
 		public void Start (Type launcher)
 		{
 			Current = this;
+			Encoding.RegisterProvider (CodePagesEncodingProvider.Instance); // Mono.Android has the code pages (cp1252) built in
 			LauncherType = launcher;
 			AppAssembly = launcher.Assembly;
 			LoadResources ();

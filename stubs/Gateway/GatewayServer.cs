@@ -36,17 +36,12 @@ namespace DriverApp.Gateway
         private readonly object _lock = new object();
         private HttpListener _listener;
         private long _nextTourId = 1, _nextReservationId = 1;
-        private int _port, _requests;
 
         /// <summary>Where each request is logged (method, path, status), if set.</summary>
         public TextWriter Log { get; set; }
 
-        /// <summary>How many requests reached the server.</summary>
-        public int Requests { get { return _requests; } }
-
         public void Start(int port)
         {
-            _port = port;
             _listener = new HttpListener();
             _listener.Prefixes.Add(string.Format("http://127.0.0.1:{0}/", port));
             _listener.Start();
@@ -77,7 +72,6 @@ namespace DriverApp.Gateway
 
         private void Handle(HttpListenerContext context)
         {
-            Interlocked.Increment(ref _requests);
             var request = context.Request;
             string path = request.Url.AbsolutePath;
             int code = 200;

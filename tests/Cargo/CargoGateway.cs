@@ -19,12 +19,7 @@ namespace DriverApp.Tests.Cargo
 
         public CargoGateway()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            Server.Start(port);
-            Url = "http://127.0.0.1:" + port;
+            Url = Start(Server);
 
             var depot = new Location(51.50, -0.10) { Name = "Depot" };
             using (var client = new DeliverySlotsAPI(new Uri(Url)))
@@ -42,6 +37,17 @@ namespace DriverApp.Tests.Cargo
                 client.SetSlot("d2", new ReservationRequest(Hours(8, 9), new Location(51.6, -0.2) { Name = "Morning" }, 600));
                 client.SetSlot("d2", new ReservationRequest(Hours(24 + 8, 24 + 9), new Location(51.6, -0.2) { Name = "Tomorrow" }, 600));
             }
+        }
+
+        // Starts the gateway on a free port of 127.0.0.1; returns its URL.
+        public static string Start(GatewayServer server)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            server.Start(port);
+            return "http://127.0.0.1:" + port;
         }
 
         private static TimeRange Hours(int from, int to)

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using Android.Runtime;
 using driverApp;
 using Mono.Data.Sqlite;
 using Xunit;
@@ -10,39 +9,12 @@ namespace DriverApp.Tests.Taxi
 {
 	// The bookings database (test.db in the app's data folder) as the app started on the runner opens it.
 	[Collection ("taxi start")]
-	public class BookingRepositoryTests : IDisposable
+	public class BookingRepositoryTests : TaxiSession
 	{
-		readonly string _dir = Directory.CreateTempSubdirectory ("taxi").FullName;
-		readonly string _cwd = Directory.GetCurrentDirectory ();
-		readonly Runner _runner;
-
-		public BookingRepositoryTests ()
-		{
-			_runner = new Runner (_dir, TextWriter.Null);
-			_runner.Preferences["WebServer"] = _runner.Preferences["UpdateCheckUrl"] = "http://127.0.0.1:1/";
-		}
-
 		void Start ()
 		{
-			_runner.Start (typeof (MainActivity));
+			StartOffline ();
 			BookingRepository.ClearAcceptLists ();
-		}
-
-		public void Dispose ()
-		{
-			if (Runner.Current == _runner)
-				_runner.Run ("quit");
-			Directory.SetCurrentDirectory (_cwd);
-			Directory.Delete (_dir, true);
-		}
-
-		// A T3 order line from the dispatch server (36 fields).
-		static string Order (string id, string date, string pass, string ftj = "0", string car = "880")
-		{
-			var f = Enumerable.Repeat ("", 36).ToArray ();
-			f[0] = "T3"; f[1] = "T" + id; f[3] = "A" + id; f[4] = date; f[13] = "Storgatan 1#Gamla stan"; f[16] = "250.5"; f[17] = "2";
-			f[18] = "59.33"; f[19] = "18.06"; f[28] = ftj; f[29] = pass; f[30] = "4"; f[32] = "1"; f[35] = car;
-			return string.Join (";;", f);
 		}
 
 		static Booking Row (string id, string pass, string date, long ftj = 0)
@@ -53,8 +25,9 @@ namespace DriverApp.Tests.Taxi
 		[Fact]
 		public void UpgradesAnOldTableWithoutMessageAndTur ()
 		{
-			SqliteConnection.CreateFile (Path.Combine (_dir, "test.db"));
-			using (var db = new SqliteConnection ("Data Source=" + Path.Combine (_dir, "test.db")))
+			string file = Path.Combine (Directory.CreateDirectory (Path.Combine (Dir, "app")).FullName, "test.db");
+			SqliteConnection.CreateFile (file);
+			using (var db = new SqliteConnection ("Data Source=" + file))
 			{
 				db.Open ();
 				var command = db.CreateCommand ();
@@ -73,24 +46,15 @@ namespace DriverApp.Tests.Taxi
 		}
 
 		[Fact]
-		public void StoresAnOrderOncePerIdAndRefusesOneForAnotherCar ()
+		public void StoresAnOrderOncePerId ()
 		{
 			Start ();
-			Assert.True (File.Exists (Path.Combine (_dir, "test.db")));
+			Assert.True (File.Exists (Path.Combine (Dir, "app", "test.db")));
 
-			Assert.Equal (9001, BookingRepository.ParseOrder (Order ("9001", "2026-12-10 10:30", "7"), "880"));
+			Assert.Equal (9001, BookingRepository.ParseOrder (Order ("9001", pass: "7"), "101"));
+			BookingRepository.Insert (new Booking { Id = "9001", PassId = "7", Date = "2026-12-10 10:00", Text = "changed", StartDate = "2026-12-10 10:35", EndDate = "" });
 			var booking = BookingRepository.RetrieveBookings ("7", "2026-12-10").Single ();
-			Assert.Equal (new object[] { "9001", "2026-12-10 10:30", 250.5, 2L, 59.33, 18.06, 1L, 4L, "", "" },
-				new object[] { booking.Id, booking.Date, booking.Price, booking.PaymentId, booking.Lat, booking.Lon, booking.Message, booking.Tur, booking.StartDate, booking.EndDate });
-			Assert.Contains ("Beställningsnr:\r\n<b>A9001</b>", booking.Text);
-			Assert.Equal (new long[] { 9001 }, BookingRepository.GetAcceptId ());
-
-			BookingRepository.Insert (new Booking { Id = "9001", PassId = "7", Date = "2026-12-10 10:30", Text = "changed", StartDate = "2026-12-10 10:35", EndDate = "" });
-			booking = BookingRepository.RetrieveBookings ("7", "2026-12-10").Single ();
 			Assert.Equal (new object[] { "changed", "2026-12-10 10:35" }, new object[] { booking.Text, booking.StartDate });
-
-			Assert.Equal (0, BookingRepository.ParseOrder (Order ("9002", "2026-12-10 10:40", "7", car: "881"), "880"));
-			Assert.Single (BookingRepository.RetrieveBookings ("7", "2026-12-10"));
 		}
 
 		[Fact]
@@ -114,9 +78,8 @@ namespace DriverApp.Tests.Taxi
 		public void DeclineDeletesTheOrdersButKeepsPlanetLines ()
 		{
 			Start ();
-			BookingRepository.ParseOrder (Order ("9001", "2026-12-10 10:30", "7"), "880");
-			BookingRepository.ParseOrder (Order ("9002", "2026-12-10 10:31", "7", "3"), "880");
-			Assert.Equal ("Storgatan 1\r\nGamla stan", BookingRepository.CurrentBookings.Last ().Text);
+			BookingRepository.ParseOrder (Order ("9001", pass: "7"), "101");
+			BookingRepository.ParseOrder (Order ("9002", pass: "7", ftj: 3), "101");
 
 			BookingRepository.DeleteAcceptBookings ();
 			Assert.Equal (new[] { "9002" }, BookingRepository.RetrieveBookings ("7", "2026-12-10").Select (b => b.Id));

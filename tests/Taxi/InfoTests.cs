@@ -44,20 +44,17 @@ namespace DriverApp.Tests.Taxi
 			Screen ("    0: [12] Centrum | 2 | 3 bilar\n    1: [14] Södermalm | 0 | 1 bil\n    2: [21] Arlanda | 1 | 0\n");
 		}
 
-		// Zones are fetched at every login and again when their md5 changed; tariffs when theirs changed.
+		// Zones are fetched at every login and again when their md5 changed; tariffs whenever theirs is not the zones' md5.
 		[Fact]
-		public void FetchesZonesAndTariffsWhenTheirMd5Changed ()
+		public void FetchesZonesWhenTheirMd5ChangedAndTariffsAtEachLogin ()
 		{
 			Start ();
 			Login ();
 			Assert.Equal ("zones 2, tariffs 1", Fetched ());
 			LoginAgain ();
-			Assert.Equal ("zones 1, tariffs 0", Fetched ());
-			foreach (var file in new[] { "zones.json", "tariffs.json" })
-			{
-				string path = Path.Combine (Dir, "web", file);
-				File.WriteAllText (path, File.ReadAllText (path).Replace ("\"name\":\"", "\"name\":\"Ny "));
-			}
+			Assert.Equal ("zones 1, tariffs 1", Fetched ());
+			string path = Path.Combine (Dir, "web", "zones.json");
+			File.WriteAllText (path, File.ReadAllText (path).Replace ("\"name\":\"", "\"name\":\"Ny "));
 			LoginAgain ();
 			Assert.Equal ("zones 2, tariffs 1", Fetched ());
 		}

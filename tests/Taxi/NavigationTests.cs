@@ -6,18 +6,12 @@ namespace DriverApp.Tests.Taxi
 	[Collection ("taxi start")]
 	public class NavigationTests : JobSession
 	{
-		void Accept (string order)
-		{
-			SendOrder (order);
-			Run ("dialog Klar");
-		}
-
 		[Fact]
 		public void PlanetLineAsksForTheNextNodeAndNavigatesToTheNodeThatTheServerLocates ()
 		{
 			Start ();
 			Login ();
-			Accept (Order ("1001", ftj: 3, pass: "2"));
+			AcceptOrder ("1001", ftj: 3, pass: "2");
 			Run ("click buttonStartEnd");
 			Assert.NotNull (Ttds.WaitFor ("PL;;101;;4000"));
 			Assert.Contains ("buttonStartEnd Button \"Nästa nod\" disabled", Run ("screen"));
@@ -56,10 +50,10 @@ namespace DriverApp.Tests.Taxi
 		{
 			Start ();
 			Login ();
-			Accept (Order ("1001", pass: "2", time: "2026-12-10 09:00"));
-			Accept (Order ("1002", time: "2026-12-10 11:00"));
-			Accept (Order ("1003", time: "2026-12-10 12:00"));
-			Accept (Order ("1004", time: "2026-12-10 13:00"));
+			AcceptOrder ("1001", pass: "2", time: "2026-12-10 09:00");
+			AcceptOrder ("1002", time: "2026-12-10 11:00");
+			AcceptOrder ("1003", time: "2026-12-10 12:00");
+			AcceptOrder ("1004", time: "2026-12-10 13:00");
 			Run ("tab 1");
 			Run ("click buttonBack");
 			Run ("click buttonBack");

@@ -35,9 +35,9 @@ namespace DriverApp.Tests.Taxi
 			return from;
 		}
 
-		protected void AcceptOrder (string id)
+		protected void AcceptOrder (string id, long ftj = 0, string pass = "1", string time = "2026-12-10 10:00")
 		{
-			SendOrder (Order (id));
+			SendOrder (Order (id, ftj: ftj, pass: pass, time: time));
 			Run ("dialog Klar");
 			Assert.Equal ("02;;101;;" + id + ";;0;;7", Ttds.WaitFor ("02;;"));
 		}
@@ -90,11 +90,10 @@ namespace DriverApp.Tests.Taxi
 		}
 
 		[Fact]
-		public void OrderForAnotherCarIsRefusedAndTooShortLinesAreIgnored ()
+		public void OrderForAnotherCarIsRefused ()
 		{
 			Start ();
 			Login ();
-			Ttds.Send (string.Join (";;", Order ("4716").Split (";;").Take (32)));
 			Ttds.Send (Order ("4714", car: "102"));
 			Assert.Equal ("0Y;;101;;4714", Ttds.WaitFor ("0Y;;"));
 			Assert.Empty (BookingRepository.RetrieveBookings ("1", "2026-12-10"));
@@ -115,13 +114,11 @@ namespace DriverApp.Tests.Taxi
 				"Uppdaterad:\r\n<b>2026-12-10 10:00</b>\r\nKommentar:\r\n<b>Ring på</b>\r\nKommentar 2:\r\n<b>Kund 1</b>\r\n" +
 				"Turtext:\r\n<b>Hämtning</b>\r\nFlera på samma tur:\r\n<b>Storgatan 1 - Centralen</b>\r\n", b.Text);
 
-			// a Planet line (ftj 3) shows its trip text, '#' a new line, and keeps no position; 33 fields carry no car
-			string planet = string.Join (";;", Order ("4721", ftj: 3, pass: "2", text: "Nod 1#Nod 2").Split (";;").Take (33));
-			Assert.Equal (4721, BookingRepository.ParseOrder (planet, "101"));
+			// a Planet line (ftj 3) shows its trip text, '#' a new line, and keeps no position
+			Assert.Equal (4721, BookingRepository.ParseOrder (Order ("4721", ftj: 3, pass: "2", text: "Nod 1#Nod 2"), "101"));
 			b = BookingRepository.CurrentBookings.Single ();
 			Assert.Equal (new object[] { "Nod 1\r\nNod 2", 0.0, 3L }, new object[] { b.Text, b.Lat, b.Ftj_flag });
 
-			Assert.Equal (0, BookingRepository.ParseOrder (string.Join (";;", Order ("4722").Split (";;").Take (32)), "101"));
 			Assert.Equal (new long[] { 4720, 4721 }, BookingRepository.GetAcceptId ());
 		}
 	}

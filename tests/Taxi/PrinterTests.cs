@@ -13,11 +13,8 @@ namespace DriverApp.Tests.Taxi
 		void StartLoggedIn ()
 		{
 			_printer.Start ();
-			Start ("--pref", "PrinterId=1", "--paired", "WOOSIM=00:11:22:33:44:55=" + _printer.Port,
-				"--pref", "Car=880", "--pref", "Driver=12", "--pref", "Password=5678", "--pref", "SystemId=1000123");
-			int from = App.Transcript.Length;
-			Run ("click buttonAuthenticate");
-			Assert.True (WaitFor ("toast: Login Ok!", from));
+			Start ("--pref", "PrinterId=1", "--paired", "WOOSIM=00:11:22:33:44:55=" + _printer.Port);
+			Login ("5678", "880", "12");
 		}
 
 		public override void Dispose ()
@@ -26,28 +23,29 @@ namespace DriverApp.Tests.Taxi
 			_printer.Stop ();
 		}
 
+		// The printer picked when a receipt is asked for prints the booking shown; the receipt prints with the next click.
 		[Fact]
-		public void PicksThePrinterForAReceiptThenPrintsTheBooking ()
+		public void PicksThePrinterAndPrintsTheBookingThenAReceipt ()
 		{
 			StartLoggedIn ();
 			SendOrder (Order ("8801", car: "880"));
 			Run ("dialog Klar");
 			Run ("click buttonPrint");
 			Assert.Contains ("editTextPrice EditText \"250\"", Run ("screen"));
-			Run ("text editTextPrice 320");
 			Run ("click buttonSaveReceipt");
 			Assert.Contains ("paired_devices ListView \n    0: WOOSIM 00:11:22:33:44:55", Run ("screen"));
 			Run ("select paired_devices 0");
-			string receipt = _printer.WaitFor ("KVITTO - Egenavgift", 15000);
-			Assert.Contains ("Bil   : 880\r\nPass  : 1\r\nFörare: 12\r\n\r\nEgenavgift: 320 SEK\r\n", receipt);
-			Assert.EndsWith ("Taxi Stand-in AB\r\nOrg.no: 556000-0000\r\n\r\n\r\n", receipt);
-
-			Run ("click buttonPrint");
-			Assert.Contains ("toast: Printing done", Run ("click buttonPrintJob"));
-			string booking = _printer.WaitFor ("Id:");
+			string booking = _printer.WaitFor ("Id:", 15000);
 			Assert.Contains ("8801", booking);
 			Assert.Contains ("Storgatan 1 - Centralen", booking);
 			Assert.DoesNotContain ("<b>", booking);
+
+			Run ("click buttonPrint");
+			Run ("text editTextPrice 320");
+			Assert.Contains ("toast: Printing done", Run ("click buttonSaveReceipt"));
+			string receipt = _printer.WaitFor ("KVITTO - Egenavgift");
+			Assert.Contains ("Bil   : 880\r\nPass  : 1\r\nFörare: 12\r\n\r\nEgenavgift: 320 SEK\r\n", receipt);
+			Assert.EndsWith ("Taxi Stand-in AB\r\nOrg.no: 556000-0000\r\n\r\n\r\n", receipt);
 		}
 
 		[Fact]

@@ -1,10 +1,4 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using Android.Runtime;
 using driverApp;
 using Xunit;
 
@@ -16,43 +10,13 @@ namespace DriverApp.Tests.Taxi
 
 	// The taxi app started as a person starts it, on the Android stand-in's runner, with no server running.
 	[Collection ("taxi start")]
-	public class StartTests : IDisposable
+	public class StartTests : TaxiSession
 	{
-		readonly string _dir = Directory.CreateTempSubdirectory ("taxi").FullName;
-		readonly string _cwd = Directory.GetCurrentDirectory ();
-		Runner _runner;
-
-		void Start (params string[] prefs)
-		{
-			var listener = new TcpListener (IPAddress.Loopback, 0);
-			listener.Start ();
-			string closed = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop ();
-			var args = new List<string> { "--data", _dir, "--pref", "WebServer=" + closed, "--pref", "UpdateCheckUrl=" + closed + "/" };
-			args.AddRange (prefs.SelectMany (p => new[] { "--pref", p }));
-			_runner = Runner.FromArgs (args.ToArray (), TextWriter.Null);
-			_runner.Start (typeof (MainActivity));
-		}
-
-		string Run (string line)
-		{
-			int start = _runner.Transcript.Length;
-			_runner.Run (line);
-			return _runner.Transcript.Substring (start);
-		}
-
-		public void Dispose ()
-		{
-			_runner.Run ("quit");
-			Directory.SetCurrentDirectory (_cwd);
-			Directory.Delete (_dir, true);
-		}
-
 		[Fact]
 		public void ShowsTheLoginTabAndLogsInOnlyWithEveryField ()
 		{
-			Start ();
-			Assert.Matches ("^toast: (Nätverk: .+|Inget nätverk!)$", _runner.Events[0]);
+			StartOffline ();
+			Assert.Matches ("^toast: (Nätverk: .+|Inget nätverk!)$", App.Events[0]);
 
 			string screen = Run ("screen");
 			Assert.Contains ("tabs: [Start] | Bokning | Historik", screen);
@@ -74,7 +38,7 @@ namespace DriverApp.Tests.Taxi
 		[Fact]
 		public void MenuWorksOfflineAndExitQuits ()
 		{
-			Start ("Car=880", "SystemId=1234567");
+			StartOffline ("--pref", "Car=880", "--pref", "SystemId=1234567");
 			Run ("menu action_show_clock");
 			Run ("menu action_show_dark");
 			string menu = Run ("menu");
@@ -93,20 +57,20 @@ namespace DriverApp.Tests.Taxi
 			Assert.Empty (BookingRepository.RetrieveHistoryList ());
 
 			Run ("menu exit");
-			Assert.True (_runner.HasEnded);
-			Assert.Equal ("exit: 0", _runner.Events.Last ());
+			Assert.True (App.HasEnded);
+			Assert.Equal ("exit: 0", App.Events.Last ());
 		}
 
 		[Fact]
 		public void TwoBacksWithinTwoSecondsQuit ()
 		{
-			Start ();
+			StartOffline ();
 			Run ("tab 2");
 			Assert.Contains ("toast: Tryck bakåt igen för att avsluta", Run ("back") + Run ("screen"));
-			Assert.Contains ("tabs: [Start]", _runner.Transcript);
-			Assert.False (_runner.HasEnded);
+			Assert.Contains ("tabs: [Start]", App.Transcript);
+			Assert.False (App.HasEnded);
 			Run ("back");
-			Assert.True (_runner.HasEnded);
+			Assert.True (App.HasEnded);
 		}
 	}
 }

@@ -42,11 +42,21 @@ namespace DriverApp.Tests.Taxi
 			Web = new WebApiServer (web);
 			Web.Start ();
 			string url = "http://127.0.0.1:" + Web.Port;
-			var all = new List<string> { "--data", Path.Combine (Dir, "app"), "--pref", "WebServer=" + url,
+			Launch (new[] { "--addresses", RepoFile ("stubs/Android/addresses.txt"), "--pref", "WebServer=" + url,
 				"--pref", "UpdateCheckUrl=" + url + "/store/apps/details?id=driverApp.driverApp",
-				"--pref", "UpdateUrl=" + url + "/dl/android/driverApp.test.apk" };
-			all.AddRange (args);
-			App = Runner.FromArgs (all.ToArray (), TextWriter.Null);
+				"--pref", "UpdateUrl=" + url + "/dl/android/driverApp.test.apk" }.Concat (args));
+		}
+
+		// Starts the app with no server running: its web addresses point at a closed port.
+		protected void StartOffline (params string[] args)
+		{
+			Launch (new[] { "--pref", "WebServer=http://127.0.0.1:1", "--pref", "UpdateCheckUrl=http://127.0.0.1:1/" }.Concat (args));
+		}
+
+		// Starts the app on the runner with its data folder in Dir/app.
+		void Launch (IEnumerable<string> args)
+		{
+			App = Runner.FromArgs (new[] { "--data", Path.Combine (Dir, "app") }.Concat (args).ToArray (), TextWriter.Null);
 			App.Start (typeof (MainActivity));
 		}
 
@@ -84,16 +94,16 @@ namespace DriverApp.Tests.Taxi
 			return true;
 		}
 
-		// Logs car 101, driver 7 in through the login tab, as a person does.
-		protected void Login (string password = "1234")
+		// Logs a car and driver of drivers.txt in through the login tab, as a person does; waits unless the password is 9999.
+		protected void Login (string password = "1234", string car = "101", string driver = "7")
 		{
-			Run ("text editTextCar 101");
-			Run ("text editTextDriver 7");
+			Run ("text editTextCar " + car);
+			Run ("text editTextDriver " + driver);
 			Run ("text editTextPassword " + password);
 			Run ("text editTextSystemId 1000123");
 			int from = App.Transcript.Length;
 			Run ("click buttonAuthenticate");
-			if (password == "1234" && !WaitFor ("toast: Login Ok!", from))
+			if (password != "9999" && !WaitFor ("toast: Login Ok!", from))
 				throw new TimeoutException ("no login\n" + App.Transcript);
 		}
 

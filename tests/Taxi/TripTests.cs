@@ -71,7 +71,7 @@ namespace DriverApp.Tests.Taxi
 			Run ("text textViewDialogPrice 120");
 			Assert.Contains ("toast: Gatupphämtning startad", Run ("dialog Start"));
 			string line = Ttds.WaitFor ("T3;;");
-			var m = Regex.Match (line, "^T3;;101;;NY;;" + Date + @";;Kund på Gatan;;\?_\?_\?_59.3293_18.0686;;;;;;120;;1;;5000;;;;99;;;;(\d+);;;;;;0;;0;;0;;0;;0;;3;;$");
+			var m = Regex.Match (line, "^T3;;101;;NY;;" + Date + @";;Kund på Gatan;;Gustav Adolfs torg_18_Stockholm_59.3293_18.0686;;;;;;120;;1;;5000;;;;99;;;;(\d+);;;;;;0;;0;;0;;0;;0;;3;;$");
 			Assert.True (m.Success, line);
 			Assert.Equal ("10100001", m.Groups[1].Value);
 			Assert.Contains ("    Id: 10100001\n", Screen ("Upptagen"));

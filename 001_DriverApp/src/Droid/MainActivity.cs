@@ -102,7 +102,6 @@ namespace driverApp
 		private Booking _book = new Booking();
 		private int m_TimerCounter = 0;
 		private string _strLastCommand = "";
-		private string _strPrintText = "";
 
 		private int state = (int)State.UNKNOWN;
 		private int old_state = (int)State.UNKNOWN;
@@ -130,7 +129,6 @@ namespace driverApp
 
 		protected override void OnCreate ( Bundle bundle )
 		{
-			System.Text.Encoding.RegisterProvider (System.Text.CodePagesEncodingProvider.Instance);
 			var timezone = Resources.Configuration.Locale;
 
 
@@ -1090,7 +1088,6 @@ namespace driverApp
 		{
 			if (_cd._PrinterAdress == "")
 			{
-				_strPrintText = text;
 				Intent serverIntent = new Intent(this, typeof(DeviceListActivity));
 				StartActivityForResult(serverIntent, REQUEST_CONNECT_DEVICE);
 				return;
@@ -2153,7 +2150,7 @@ namespace driverApp
 					if (resultCode == Result.Ok) {
 						_cd._PrinterAdress = data.Extras.GetString("device_address");
 						_cd.SavePreferences ();
-						if (_strPrintText != "") DoPrint (_strPrintText);
+						Print (); 
 					}
 					break;
 				}
@@ -2379,7 +2376,7 @@ namespace driverApp
 
 							if (strArray2[0] == "T3" || strArray2[0] == "D3")
 							{
-								if (nLen2 >= 33)
+								if (nLen2 >= 29)
 								{
 									string strWrongCarId = strCmdArr[1];
 									if (strWrongCarId [0] == 'T' || strWrongCarId[0] == 'D')
@@ -2643,8 +2640,8 @@ namespace driverApp
 					_cd._strMD5Zones = md;
 				}
 
-				var md_Tariffs = _tariffs._strMD5;
-				if (md_Tariffs != _tariffs.FetchMD5 (_cd._SystemId, _strVersion))
+				var md_Tariffs = _tariffs.FetchMD5 (_cd._SystemId, _strVersion);
+				if (md_Tariffs != _cd._strMD5Zones)
 				{
 					bFetchTariffs = true;
 				}

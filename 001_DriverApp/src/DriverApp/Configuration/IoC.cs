@@ -1,6 +1,6 @@
-using System;
 using System.Collections.Generic;
 using Autofac;
+using Autofac.Extras.CommonServiceLocator;
 using CommonServiceLocator;
 using Plugin.Media;
 using Plugin.Share;
@@ -55,26 +55,6 @@ namespace DriverApp.Configuration
         {
             object value;
             return Application.Current.Properties.TryGetValue(key, out value) ? value as string : null;
-        }
-    }
-
-    public class AutofacServiceLocator : ServiceLocatorImplBase
-    {
-        private readonly IComponentContext _container;
-
-        public AutofacServiceLocator(IComponentContext container)
-        {
-            _container = container;
-        }
-
-        protected override object DoGetInstance(Type serviceType, string key)
-        {
-            return key == null ? _container.Resolve(serviceType) : _container.ResolveNamed(key, serviceType);
-        }
-
-        protected override IEnumerable<object> DoGetAllInstances(Type serviceType)
-        {
-            return (IEnumerable<object>)_container.Resolve(typeof(IEnumerable<>).MakeGenericType(serviceType));
         }
     }
 }

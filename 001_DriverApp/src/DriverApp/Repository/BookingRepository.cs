@@ -1010,7 +1010,7 @@ namespace driverApp
 //			T149;;PLA;;2;;2;;6;;6;;0;;0;;1;;Offline car 1
 //			T150;;PBK;;2;;13;;14;;14;;0;;0;;1;;Offline car 1
 			if (words [0] == "T3" || words [0] == "D3") {
-				if (count >= 33) {
+				if (count >= 29) {
 					_strMessageText = "";
 
 					string tur= words [1];

@@ -129,9 +129,6 @@ namespace driverApp
               editor.PutString("ServerIP", _ServerIP);
               editor.PutInt("ServerPort", _ServerPort);
               editor.PutString("MD5Zones", _strMD5Zones);
-              editor.PutString("WebServer", _strWebServer);
-              editor.PutString("UpdateCheckUrl", _strUpdateCheckUrl);
-              editor.PutString("UpdateUrl", _strUpdateUrl);
 
               editor.Commit();
           }

@@ -219,6 +219,11 @@ namespace Android.Locations
 			Runner.Current.LocationListeners.Add (listener);
 		}
 
+		public void RemoveUpdates (ILocationListener listener)
+		{
+			Runner.Current.LocationListeners.Remove (listener);
+		}
+
 		public GpsStatus GetGpsStatus (GpsStatus status) { return status ?? new GpsStatus (); }
 	}
 

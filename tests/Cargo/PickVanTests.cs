@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -63,6 +64,24 @@ namespace DriverApp.Tests.Cargo
 
             Assert.Equal("page PickVanPage: Pick Van", host.Screen());
             Assert.Empty(host.Errors);
+        }
+
+        [Fact]
+        public void AGatewayThatCantBeReachedTakesTheLoadingOverlayAwayAndShowsTheError()
+        {
+            var host = new FormsStandIn.FormsHost(new Dictionary<string, object>
+            {
+                ["ScheduleLocation"] = "http://127.0.0.1:1",
+                ["DispatcherId"] = "d1",
+                ["DBPath"] = Path.Combine(_folder, "DriverApp.db3")
+            });
+            host.Create(() => new App());
+            host.Start();
+
+            host.Run("tap Start Shift");
+
+            Assert.Null(AndHUD.Shared.Status);
+            Assert.IsType<System.Net.Http.HttpRequestException>(Assert.Single(host.Errors));
         }
 
         [Fact]

@@ -62,6 +62,9 @@ namespace DriverApp.Tests.Cargo
             var host = _gateway.StartVan(_folder);
 
             host.Run("tab 1");
+            // shown again after the schedule tab: the same pins, not twice as many
+            host.Run("tab 0");
+            host.Run("tab 1");
 
             Assert.Equal(new[]
             {

@@ -59,6 +59,16 @@ namespace DriverApp.Tests.Taxi
 			Assert.Equal ("zones 2, tariffs 1", Fetched ());
 		}
 
+		// tariffs.txt on the sdcard can't be written (here a folder of that name): the fetch fails with the error shown
+		[Fact]
+		public void ATariffsFileThatCantBeWrittenIsAnErrorOfTheFetch ()
+		{
+			Directory.CreateDirectory (Path.Combine (Dir, "app", "sdcard", "tariffs.txt"));
+			Start ();
+			Login ();
+			Assert.Matches ("toast: System\\.(UnauthorizedAccess|IO)Exception: .*tariffs\\.txt", App.Transcript);
+		}
+
 		[Fact]
 		public void ToastsANewerVersionAndDownloadsTheTestUpdate ()
 		{

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using driverApp;
 using Xunit;
 
@@ -39,6 +40,34 @@ namespace DriverApp.Tests.Taxi
 			Assert.Contains ("\"Id:\\n1002\\nBeställningsnr:\\n551002\\n", App.Transcript.Replace ("\r", ""));
 			Assert.Contains ("toast: Order borttagen", Run ("dialog Ok"));
 			Assert.Empty (BookingRepository.RetrieveHistoryList ());
+		}
+
+		// a node message keeps the T of its id; the orders of its pass are still found by number
+		[Fact]
+		public void DeletesAWithdrawnOrderBehindANodeMessage ()
+		{
+			Start ();
+			Login ();
+			AcceptOrder ("1004", pass: "3", time: DateTime.Now.ToString ("yyyy-MM-dd") + " 23:59");
+			int from = App.Transcript.Length;
+			Ttds.Send ("V2;;T614;;1052;;" + DateTime.Now.ToString ("yyyy-MM-dd HH:mm:ss") + "__3 PLA__Hämta vid entré");
+			Assert.True (WaitFor ("dialog: \"Ny order\" [OK]", from), App.Transcript);
+			Run ("dialog OK");
+
+			from = App.Transcript.Length;
+			Ttds.Send ("TX;;1004");
+			Assert.True (WaitFor ("dialog: \"Order borttagen\" [Ok]", from), App.Transcript);
+			Assert.Equal (new[] { "T614" }, BookingRepository.CurrentBookings.Select (b => b.Id));
+		}
+
+		// a line that the app can't read (a message without its date) stops no later line
+		[Fact]
+		public void LinesAfterAnUnreadableOneAreStillTaken ()
+		{
+			Start ();
+			Login ();
+			Ttds.Send ("V2;;615;;1052;;Hej");
+			SendOrder (Order ("1006"));
 		}
 
 		[Fact]

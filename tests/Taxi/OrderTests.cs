@@ -65,6 +65,21 @@ namespace DriverApp.Tests.Taxi
 			Assert.DoesNotContain ("dialog", screen);
 		}
 
+		// six lines that arrive in one read are all taken; an order line of 29 fields (no pass, tur or message) is an order
+		[Fact]
+		public void TakesEveryLineOfAReadAndOrderLinesOf29Fields ()
+		{
+			Start ();
+			Login ();
+			SendOrder (string.Join ("\r\n", Enumerable.Repeat ("S1;;101;;0;;0", 5)) + "\r\n" + Order ("4715"));
+			Run ("dialog Klar");
+			Assert.Equal ("02;;101;;4715;;0;;7", Ttds.WaitFor ("02;;"));
+
+			SendOrder (string.Join (";;", Order ("4716").Split (";;").Take (29)));
+			Run ("dialog Klar");
+			Assert.Equal ("02;;101;;4716;;0;;7", Ttds.WaitFor ("02;;"));
+		}
+
 		[Fact]
 		public void DeclinedOrderIsDeleted ()
 		{

@@ -122,6 +122,9 @@ namespace DriverApp.Tests.Taxi
 				Exchange (link, "020001005356010C0292", null);
 				tax.SendKey (4, true);
 				Exchange (link, "020001004B5001820E", null);
+				// a fixed price in whole cents: 19.99 is 1999 (CF 07 00 00)
+				tax.SendFixedPrice (19.99);
+				Exchange (link, "020001004254013ECF0700006A", null);
 
 				tax.Send ("RB");
 				Exchange (link, "02000100524201B5", "020001005342013231000F3030303031323530303030303030303063");
@@ -133,8 +136,11 @@ namespace DriverApp.Tests.Taxi
 					+ "30535745303132362D31322D31302031303A30303A30308D");
 				Assert.Equal (12, tax.f1_rg.driver);
 				Assert.Equal ("SWE01", tax.f1_rg.country_version);
+				// while the sub-version request waits, another SV command is queued behind it
+				Assert.Equal (1, tax.SendPaymentType (2));
 				Exchange (link, "020001005356010E2F", "02000100535601053F");
 				Assert.Equal ("5", tax._strTaximeterSubVersion);
+				Exchange (link, "020001005356010C0292", null);
 
 				// the shift: no polling meanwhile; its data, zipped with F0 01, once the meter ends with EOT
 				tax.SendGetShift (0);

@@ -79,6 +79,7 @@ namespace driverApp
 			{
 				_strError = e.ToString();
 			}
+			wc.Dispose();
 
 			_strMD5 = result;
 
@@ -106,7 +107,7 @@ namespace driverApp
 					string externalPath = Android.OS.Environment.ExternalStorageDirectory.AbsolutePath;
 					string path = System.IO.Path.Combine(externalPath, "tariffs.txt");
 
-					using (System.IO.StreamWriter file = new StreamWriter(path, true))
+					using (System.IO.StreamWriter file = new StreamWriter(path, false))
 					{
 						file.WriteLine(str);
 					}
@@ -118,6 +119,15 @@ namespace driverApp
 			{
 				_strError = e.ToString();
 			}
+			catch (IOException e)
+			{
+				_strError = e.ToString();
+			}
+			catch (UnauthorizedAccessException e)
+			{
+				_strError = e.ToString();
+			}
+			wc.Dispose();
 
 			_ntariffs = result;
 

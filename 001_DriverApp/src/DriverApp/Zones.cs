@@ -44,6 +44,7 @@ namespace driverApp
 			{
 				_strError = e.ToString();
 			}
+			wc.Dispose();
 
 			_strMD5 = result;
 
@@ -71,7 +72,7 @@ namespace driverApp
 					string externalPath = Android.OS.Environment.ExternalStorageDirectory.AbsolutePath;
 					string path = System.IO.Path.Combine(externalPath, "zones.txt");
 
-					using (StreamWriter file = new StreamWriter(path, true))
+					using (StreamWriter file = new StreamWriter(path, false))
 					{
 						file.WriteLine(str);
 					}
@@ -83,6 +84,15 @@ namespace driverApp
 			{
 				_strError = e.ToString();
 			}
+			catch (IOException e)
+			{
+				_strError = e.ToString();
+			}
+			catch (UnauthorizedAccessException e)
+			{
+				_strError = e.ToString();
+			}
+			wc.Dispose();
 
 			_nzones = result;
 

@@ -142,7 +142,7 @@ namespace driverApp
 			_strVersion = this.PackageManager.GetPackageInfo (this.PackageName, 0).VersionName;
 
 
-			base.OnCreate ( bundle );
+			base.OnCreate ( null );
 
 			CultureInfo ci = (CultureInfo)System.Threading.Thread.CurrentThread.CurrentCulture.Clone ();
 			ci.NumberFormat.NumberDecimalSeparator = ".";
@@ -1092,11 +1092,11 @@ namespace driverApp
 				StartActivityForResult(serverIntent, REQUEST_CONNECT_DEVICE);
 				return;
 			}
+			BluetoothSocket socket = null;
 			try 
 			{
 				var device = bluetoothAdapter.GetRemoteDevice ( _cd._PrinterAdress );
 
-				BluetoothSocket socket = null;
 				socket = device.CreateInsecureRfcommSocketToServiceRecord(Java.Util.UUID.FromString(BTPA_UUID) );
 				try {
 					socket.Connect();
@@ -1167,6 +1167,11 @@ namespace driverApp
 				Toast.MakeText ( this, "Error printing " + e.Message, ToastLength.Long).Show ();
 				e.PrintStackTrace ();
 			}
+			finally
+			{
+				if (socket != null)
+					socket.Close ();
+			}
 
 		}
 
@@ -1182,11 +1187,11 @@ namespace driverApp
 			}
 			else
 			{
+				BluetoothSocket socket = null;
 		        try
 		        {
 					var device = bluetoothAdapter.GetRemoteDevice(_cd._PrinterAdress);
 
-					BluetoothSocket socket = null;
 					socket = device.CreateInsecureRfcommSocketToServiceRecord (Java.Util.UUID.FromString (BTPA_UUID));
 					try
 					{
@@ -1239,7 +1244,7 @@ namespace driverApp
 
 					if (nRead > 1)
 					{
-						strResult = System.Text.Encoding.ASCII.GetString ( buffer );
+						strResult = System.Text.Encoding.ASCII.GetString ( buffer, 0, nRead );
 					}
 
 				    Thread.Sleep(1000);
@@ -1252,6 +1257,11 @@ namespace driverApp
 				{
 					Toast.MakeText ( this, "Error scan" + e.Message, ToastLength.Long).Show ();
 					e.PrintStackTrace ();
+				}
+				finally
+				{
+					if (socket != null)
+						socket.Close ();
 				}
 			}
 
@@ -1294,7 +1304,7 @@ namespace driverApp
 						{
 							_strSystem = strArr[0];
 
-							string strPreBook = strArr[22];
+							string strPreBook = nLen > 22 ? strArr[22] : "";
 							if (strPreBook == "106")
 							{
 								_bHideInfo = true;	
@@ -2285,7 +2295,7 @@ namespace driverApp
 						}
 						else
 						{
-							_strDriverName = strCmdArr[2];
+							_strDriverName = nCmdLen > 2 ? strCmdArr[2] : "";
 							state = (int)State.BUSY;
 
 							_cd._StatusId = 1;
@@ -2472,7 +2482,7 @@ namespace driverApp
 						if (order_id > 0)
 						{
 							_cd._LastMessageId = order_id;
-							SavePreferences ();
+							RunOnUiThread (() => { SavePreferences (); });
 						}
 
 						state = (int)State.NOT_IN_USE;
@@ -2495,7 +2505,7 @@ namespace driverApp
 
 					if ( strCmdArr [0] == "PX" && nCmdLen > 1 )
 					{
-						if (nCmdLen >= 2)
+						if (nCmdLen >= 3)
 						{
 							_navLat = double.Parse ( strCmdArr [1], CultureInfo.InvariantCulture.NumberFormat);
 							_navLon = double.Parse ( strCmdArr [2], CultureInfo.InvariantCulture.NumberFormat);
@@ -2537,6 +2547,8 @@ namespace driverApp
 		public void CommandTimer(object source, ElapsedEventArgs e)
 		{
 			_timer.Enabled = false;
+			try
+			{
 
 			var now = DateTime.Now;
 
@@ -2778,7 +2790,11 @@ namespace driverApp
 				Log.Info("driverApp", str);
 			}
 
-			_timer.Enabled = true;
+			}
+			finally
+			{
+				_timer.Enabled = true;
+			}
 		}
 
 
@@ -2835,6 +2851,7 @@ namespace driverApp
 
 			_timer.Stop ();
 			_sock.Close ();
+			_locationManager.RemoveUpdates (this);
 
 			SavePreferences ();
 
@@ -2859,7 +2876,7 @@ namespace driverApp
 				}
 				else
 				{
-					if (ts_gps.Seconds > 10)
+					if (ts_gps.TotalSeconds > 10)
 					{
 						status_gps.SetBackgroundColor (Android.Graphics.Color.Red);
 					}
@@ -2879,7 +2896,7 @@ namespace driverApp
 				}
 				else
 				{
-					if (ts_pos.Seconds > 30)
+					if (ts_pos.TotalSeconds > 30)
 					{
 						status_server.SetBackgroundColor (Android.Graphics.Color.Red);
 					}
@@ -2897,7 +2914,7 @@ namespace driverApp
 				TextView schedule_digital_clock = (TextView)FindViewById<TextView>(Resource.Id.schedule_digital_clock);
 				if (IsDigitaxF1 () == true)
 				{
-					if (ts_tax.Seconds > 10)
+					if (ts_tax.TotalSeconds > 10)
 					{
 						status_taximeter.SetBackgroundColor (Android.Graphics.Color.Red);
 					}

@@ -225,8 +225,18 @@ namespace DriverApp
             cancellationToken.ThrowIfCancellationRequested();
             _httpResponse = await HttpClient.SendAsync(_httpRequest, cancellationToken).ConfigureAwait(false);
             int _statusCode = (int)_httpResponse.StatusCode;
-            cancellationToken.ThrowIfCancellationRequested();
-            string _responseContent = await _httpResponse.Content.ReadAsStringAsync().ConfigureAwait(false);
+            string _responseContent;
+            try
+            {
+                cancellationToken.ThrowIfCancellationRequested();
+                _responseContent = await _httpResponse.Content.ReadAsStringAsync().ConfigureAwait(false);
+            }
+            catch
+            {
+                _httpRequest.Dispose();
+                _httpResponse.Dispose();
+                throw;
+            }
             bool _errorBody = (_statusCode == 400 || _statusCode == 404) && typeof(T).IsAssignableFrom(typeof(Error));
             if (_statusCode != 200 && !_errorBody)
             {

@@ -34,7 +34,7 @@ namespace DriverApp.UI
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return (int)value == 0;
+            return (int)value > 0 && (int)value < _total - 1;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

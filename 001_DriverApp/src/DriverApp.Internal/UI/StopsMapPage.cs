@@ -37,6 +37,7 @@ namespace DriverApp.UI
             var latPoints = new List<double>();
             var longPoints = new List<double>();
 
+            _map.Pins.Clear();
             var mainPage = ServiceLocator.Current.GetInstance<MainTabViewModel>();
             var pickupNumber = 0;
             var first = true;

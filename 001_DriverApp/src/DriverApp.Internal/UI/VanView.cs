@@ -8,14 +8,14 @@ namespace DriverApp.UI
         public VanView()
         {
             _gridLayout = new Grid();
-            _gridLayout.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(15, GridUnitType.Absolute) });
-            _gridLayout.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(5, GridUnitType.Absolute) });
+            _gridLayout.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            _gridLayout.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
             _gridLayout.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
 
             _nameLabel.SetBinding(Label.TextProperty, "Name");
             _gridLayout.Children.Add(_nameLabel, 0, 0);
 
-            _driverLabel.SetBinding(Label.TextProperty, "Driver");
+            _driverLabel.SetBinding(Label.TextProperty, "Driver", stringFormat: "{0}|");
             _driverLabel.Text += "|";
             _gridLayout.Children.Add(_driverLabel, 1, 0);
 

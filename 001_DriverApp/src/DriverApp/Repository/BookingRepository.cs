@@ -36,7 +36,7 @@ namespace driverApp
 		static string _strMessageText = "";
 		static string _LatestPassId = "";
 		public static int _lLastAcceptIndex = -1;
-		static DateTime _dtLastAccepted = DateTime.Now;
+		static DateTime _dtLastAccepted = DateTime.MinValue;
 		public static  List<Booking> CurrentBookings {get; set;}
 		public static int BookingIndex { get; set; }
 
@@ -109,6 +109,7 @@ namespace driverApp
 			} 
 			catch (SqliteException e) 
 			{
+				sqliteConnection.Close ();
 				bRet = false;
 				Android.Util.Log.Error ("driverApp", e.Message);
 			}
@@ -135,6 +136,7 @@ namespace driverApp
 			} 
 			catch (SqliteException e) 
 			{
+				sqliteConnection.Close ();
 				string strErr = e.Message;
 
 				int idx = strErr.IndexOf ("no such column");
@@ -163,6 +165,7 @@ namespace driverApp
 				} 
 				catch (SqliteException e) 
 				{
+					sqliteConnection.Close ();
 					string strErr = e.Message;
 
 					int idx = strErr.IndexOf ("no such column");
@@ -189,6 +192,7 @@ namespace driverApp
 			} 
 			catch (SqliteException e) 
 			{
+				sqliteConnection.Close ();
 				string strErr = e.Message;
 
 				int idx = strErr.IndexOf ("no such column");
@@ -217,6 +221,7 @@ namespace driverApp
 				} 
 				catch (SqliteException e) 
 				{
+					sqliteConnection.Close ();
 					string strErr = e.Message;
 
 					int idx = strErr.IndexOf ("no such column");
@@ -690,7 +695,7 @@ namespace driverApp
 		{
 			bool bRet = false;
 			if (CurrentBookings != null) {
-				if (CurrentBookings.Count () > 0) {
+				if (CheckCurrentIndex () > 0) {
 					if (CurrentBookings [BookingIndex].Message == 2) {
 						bRet = true;
 					}
@@ -774,7 +779,9 @@ namespace driverApp
 			if (CurrentBookings != null) {
 				int iCount = CurrentBookings.Count ();
 				for (int i = 0; i < iCount; ++i) {
-					if (long.Parse (CurrentBookings [i].Id) == id) {
+					long lId = 0;
+					long.TryParse (CurrentBookings [i].Id, out lId);	// message ids keep their letter
+					if (lId == id) {
 						idx = i;
 						break;
 					}
@@ -815,6 +822,7 @@ namespace driverApp
 				} 
 				catch (SqliteException e) 
 				{
+					sqliteConnection.Close ();
 					Android.Util.Log.Error ("driverApp", e.Message);
 				}
 
@@ -905,12 +913,13 @@ namespace driverApp
 						}
 					}
 					sqliteConnection.Close();
+					bRet = true;
 				}
 				catch (SqliteException e)
 				{
+					sqliteConnection.Close();
 					Android.Util.Log.Error ("driverApp", e.Message);
 				}
-				bRet = true;
 			}
 			return bRet;
 		}
@@ -983,12 +992,13 @@ namespace driverApp
 						}
 					}
 					sqliteConnection.Close();
+					bRet = true;
 				}
 				catch (SqliteException e)
 				{
+					sqliteConnection.Close();
 					Android.Util.Log.Error ("driverApp", e.Message);
 				}
-				bRet = true;
 			}
 			return bRet;
 		}
@@ -1028,9 +1038,9 @@ namespace driverApp
 					string strDestLat = words [20];
 					string strDestLon = words [21];
 					string kast = words [28];
-					string signatur = words [29];
-					string turnr = words [30];
-					string message = words [32];
+					string signatur = count > 29 ? words [29] : "";
+					string turnr = count > 30 ? words [30] : "";
+					string message = count > 32 ? words [32] : "";
 					if (count >= 36) {
 						string realCar = words [35];
 						if (realCar != strRealCar  && realCar != "")
@@ -1194,7 +1204,7 @@ namespace driverApp
 						dat = strNow;
 						if (trafik == "9997" || trafik=="9998") {
 							// Correction to last booking?
-							int lastIndex= CurrentBookings.Count()-1;
+							int lastIndex= CurrentBookings != null ? CurrentBookings.Count()-1 : -1;
 							if (lastIndex >= 0) {
 								CultureInfo provider = new CultureInfo("sv-SE");
 								DateTime dtTicket = DateTime.Parse(CurrentBookings[lastIndex].Date, provider, DateTimeStyles.AssumeLocal);
@@ -1442,6 +1452,7 @@ namespace driverApp
 			} 
 			catch (SqliteException e) 
 			{
+				sqliteConnection.Close ();
 				Android.Util.Log.Error ("driverApp", e.Message);
 			}
 
@@ -1518,8 +1529,10 @@ namespace driverApp
 
 				sqliteConnection.Close();
 			}
-			catch (SqliteException) 
+			catch (SqliteException e) 
 			{
+				sqliteConnection.Close();
+				Android.Util.Log.Error ("driverApp", e.Message);
 			}
 
 			return bookingList;

@@ -76,6 +76,9 @@ namespace DriverApp.Services
 
         public void SavePickup(PickupModel pickup)
         {
+            // A depot (a way point with no id) has no state
+            if (pickup.IsDepot)
+                return;
             _savedStates[pickup.Pickup.OrderId] = pickup.Pickup.PickupType;
             _pickupTable.UpsertPickupAsync(pickup).Wait();
         }

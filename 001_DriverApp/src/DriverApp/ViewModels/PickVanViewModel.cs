@@ -36,6 +36,8 @@ namespace DriverApp.ViewModels
         {
             _loadingService.Show("Loading");
             Vans.Clear();
+            try
+            {
 
             await _routesService.LoadPickups();
 
@@ -44,7 +46,11 @@ namespace DriverApp.ViewModels
                 Vans.Add($"Van {v}");
             }
 
-            _loadingService.Hide();
+            }
+            finally
+            {
+                _loadingService.Hide();
+            }
         }
     }
 }

@@ -38,7 +38,7 @@ namespace driverApp
         private _sendQS qRP = new _sendQS();
         private _sendQS qSV14 = new _sendQS();
 
-        public Queue _sendQ = new Queue();
+        public Queue _sendQ = Queue.Synchronized(new Queue());
 
         public String _strBase64Shift = "";
         public String _strToast = "";
@@ -181,11 +181,13 @@ namespace driverApp
                 catch (Java.Lang.Exception ex)
                 {
                     ex.PrintStackTrace();
+                    bluetoothSocket.Close();
                     return f;
                 }
 
                 _bConnected = true;
                 _bRunning = true;
+                f = true;
 
                 BeginReading();
             }
@@ -369,6 +371,16 @@ namespace driverApp
                             }
                         }
                     }
+                    else if (_byteBufferPointer < bytesNeeded)
+                    {
+                        // End of the stream: the meter has dropped the link
+                        Close();
+                    }
+                    else
+                    {
+                        // The buffer is full and holds no ETX: drop it
+                        _byteBufferPointer = 0;
+                    }
                     BeginReading();
                 }
             }
@@ -380,12 +392,17 @@ namespace driverApp
             catch (System.Exception e)
             {
                 System.Console.WriteLine("Exception: {0}", e);
+                // Drop the bad packet and go on reading
+                _byteBufferPointer = 0;
+                BeginReading();
             }
         }
 
         public void WriteTimer(object source, System.Timers.ElapsedEventArgs e)
         {
             _wtimer.Enabled = false;
+            try
+            {
 
             if (_sendQ.Count > 0)
             {
@@ -411,7 +428,11 @@ namespace driverApp
                 }
             }
 
-            _wtimer.Enabled = true;
+            }
+            finally
+            {
+                _wtimer.Enabled = true;
+            }
         }
 
 
@@ -490,7 +511,7 @@ namespace driverApp
 
 
             double dPrice = (price) * 100;
-            long nPrice = (long)dPrice;
+            long nPrice = (long)Math.Round(dPrice);
 
             ret = Send("BT", "", 0x3e, 0xff, nPrice);
 
@@ -593,7 +614,7 @@ namespace driverApp
             if ((_sendQ.Contains(qRB) && strSend == "RB") ||
                     (_sendQ.Contains(qRG) && strSend == "RG") ||
                     (_sendQ.Contains(qRP) && strSend == "RP") ||
-                    (_sendQ.Contains(qSV14) && strSend == "SV"))
+                    (_sendQ.Contains(qSV14) && strSend == "SV" && bData == 14))
             {
                 ret = 0;
                 DoLog(string.Format("CommTax Already in buffer: {0}", strSend));
@@ -791,7 +812,7 @@ namespace driverApp
             {
                 byte[] new_buffer = new byte[len];
                 len--;
-                Buffer.BlockCopy(pek, 1, new_buffer, 0, len - 1);
+                Buffer.BlockCopy(pek, 1, new_buffer, 0, len);
                 Buffer.BlockCopy(new_buffer, 0, pek, 0, len);
             }
             if (pek[0] == STX)
@@ -799,7 +820,7 @@ namespace driverApp
                 byte[] new_buffer = new byte[len + 1];
                 Buffer.BlockCopy(pek, 0, new_buffer, 1, len);
                 new_buffer[0] = SOH;
-                Buffer.BlockCopy(new_buffer, 0, pek, 0, len);
+                Buffer.BlockCopy(new_buffer, 0, pek, 0, len + 1);
                 len++;
             }
             if (pek[0] != SOH)

@@ -126,7 +126,7 @@ namespace driverApp
                         Int32.TryParse(card[1], out j.nBookings);
                         j.strCarInfo = card[2];
                         
-                        if (j.strCarInfo.Length > 1)
+                        if (j.strCarInfo.Length > 0)
                         {
                             Int32.TryParse(card[2].Substring(0,1), out j.nCars);
                         }

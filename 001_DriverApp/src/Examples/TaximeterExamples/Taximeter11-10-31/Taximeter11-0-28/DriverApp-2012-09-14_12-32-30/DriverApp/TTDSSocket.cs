@@ -104,22 +104,29 @@ namespace driverApp
           {
               Log.Error("driverApp", "ObjectDisposedException: " + e);
               Restart();
+              err = -1;
           }
           catch (ArgumentNullException e)
           {
               Log.Error("driverApp", "ArgumentNullException: " + e);
               Restart();
+              err = -1;
           }
           catch (SocketException e)
           {
               Log.Error("driverApp", "SocketException: " + e);
               Restart();
+              err = -1;
           }
           catch (IOException e)
           {
               Log.Error("driverApp", "IOException: " + e);
               Restart();
+              err = -1;
           }
+          /* the connection was restarted: send the message once more */
+          if (err != 0 && _bConnected)
+              err = WriteString(message.Substring(0, message.Length - 2));
           return err;
          }
 
@@ -156,8 +163,12 @@ namespace driverApp
                     
                     Encoding code = Encoding.GetEncoding(1252);
                     string response = code.GetString(byteBuffer, 0, bytesRead);
-                    AddCommandString(response);
+                    lock (listString)
+                        AddCommandString(response);
                     }
+                  else if (ar.AsyncState == stream)
+                    /* the server has closed the connection */
+                    Close();
                 /* don't forget to start waiting for the next answer */
                     BeginReading();
                 }
@@ -172,10 +183,16 @@ namespace driverApp
                 catch (SocketException e)
                 {
                     Console.WriteLine("SocketException: {0}", e);
+                    /* a broken connection: the next write connects again */
+                    if (ar.AsyncState == stream)
+                        Close();
                 }
                 catch (IOException e)
                 {
                     Console.WriteLine("IOException: {0}", e);
+                    /* a broken connection: the next write connects again */
+                    if (ar.AsyncState == stream)
+                        Close();
                 }
                 
             }
@@ -189,10 +206,13 @@ namespace driverApp
         public string GetCommand()
         {
             string strTemp = "";
-            if (listString.Count > 0)
+            lock (listString)
             {
-              strTemp = listString[0];
-              listString.RemoveAt(0);
+              if (listString.Count > 0)
+              {
+                strTemp = listString[0];
+                listString.RemoveAt(0);
+              }
             }
             return strTemp;
         }
@@ -246,7 +266,7 @@ namespace driverApp
             }
             nCount++;
 
-          } while (!bFound && nCount < 5);
+          } while (!bFound);
           
           if (strCommand == "")
             nCount--;
@@ -348,9 +368,9 @@ namespace driverApp
             int err = 0;
             string strSend;
             if (booking_id > 0)
-              strSend = String.Format("PL;;{0};;{1};;{2};;{3}\r\n", strCar, strCommand, booking_id, node);
+              strSend = String.Format("PL;;{0};;{1};;{2};;{3}", strCar, strCommand, booking_id, node);
             else
-              strSend = String.Format("PL;;{0};;{1}\r\n", strCar, strCommand);
+              strSend = String.Format("PL;;{0};;{1}", strCar, strCommand);
             err = WriteString(strSend);
             return err;
         }
@@ -362,11 +382,11 @@ namespace driverApp
             string strSend;
             if (bAccept)
             {
-                strSend = String.Format("02;;{0};;{1};;{2};;{3}\r\n", strCar, lBookingId, nMinutes, strDriver);
+                strSend = String.Format("02;;{0};;{1};;{2};;{3}", strCar, lBookingId, nMinutes, strDriver);
             }
             else
             {
-                strSend = String.Format("0X;;{0};;{1};;{2};;{3}\r\n", strCar, lBookingId, nMinutes, strDriver);
+                strSend = String.Format("0X;;{0};;{1};;{2};;{3}", strCar, lBookingId, nMinutes, strDriver);
             }
             err = WriteString(strSend);
             return err;
@@ -377,7 +397,7 @@ namespace driverApp
         {
             int err = 0;
             string strSend;
-            strSend = String.Format("0Y;;{0};;{1}\r\n", strCar, strBookingId);
+            strSend = String.Format("0Y;;{0};;{1}", strCar, strBookingId);
             err = WriteString(strSend);
             return err;
         }
@@ -389,7 +409,7 @@ namespace driverApp
             int err = 0;
             int info_id = 1;
             string strSend = 
-                String.Format("T2;;{0};;{1};;{2};;{3};;{4};;{5};;{6};;{7};;{8}\r\n", strCar,
+                String.Format("T2;;{0};;{1};;{2};;{3};;{4};;{5};;{6};;{7};;{8}", strCar,
                 lBookingId, strReference, strStartDate, strEndDate,
                 price, payment_id, 0.0, 
                 info_id);
@@ -435,7 +455,7 @@ namespace driverApp
             if (bShowAll)
                 showall = "1";
 
-            string strSend = String.Format("05;;{0};;{1};;{2}\r\n", strCar, minutes, showall);
+            string strSend = String.Format("05;;{0};;{1};;{2}", strCar, minutes, showall);
             err = WriteString(strSend);
             return err;
         }
@@ -446,7 +466,7 @@ namespace driverApp
         {
           int err = 0;
           string strSend = "";
-            strSend = String.Format("K1;;{0};;{1};;{2};;{3};;{4}\r\n", strCar, shift_no, strShiftData,
+            strSend = String.Format("K1;;{0};;{1};;{2};;{3};;{4}", strCar, shift_no, strShiftData,
               strTaximeterVersion, strTaximeterSubVersion);
           err = WriteString(strSend);
           return err;

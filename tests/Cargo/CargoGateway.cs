@@ -55,12 +55,12 @@ namespace DriverApp.Tests.Cargo
             return new TimeRange(DateTime.Today.AddHours(from), DateTime.Today.AddHours(to));
         }
 
-        // Starts the app with its database in the folder, as the launcher does.
-        public FormsHost Start(string folder, string dispatcherId = "d1", string photo = null)
+        // Starts the app with its database in the folder, as the launcher does; scheduleLocation: another gateway URL.
+        public FormsHost Start(string folder, string dispatcherId = "d1", string photo = null, string scheduleLocation = null)
         {
             var host = new FormsHost(new Dictionary<string, object>
             {
-                ["ScheduleLocation"] = Url,
+                ["ScheduleLocation"] = scheduleLocation ?? Url,
                 ["DispatcherId"] = dispatcherId,
                 ["DBPath"] = Path.Combine(folder, "DriverApp.db3")
             }, photo);

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -69,14 +68,7 @@ namespace DriverApp.Tests.Cargo
         [Fact]
         public void AGatewayThatCantBeReachedTakesTheLoadingOverlayAwayAndShowsTheError()
         {
-            var host = new FormsStandIn.FormsHost(new Dictionary<string, object>
-            {
-                ["ScheduleLocation"] = "http://127.0.0.1:1",
-                ["DispatcherId"] = "d1",
-                ["DBPath"] = Path.Combine(_folder, "DriverApp.db3")
-            });
-            host.Create(() => new App());
-            host.Start();
+            var host = _gateway.Start(_folder, scheduleLocation: "http://127.0.0.1:1");
 
             host.Run("tap Start Shift");
 

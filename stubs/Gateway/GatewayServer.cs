@@ -189,7 +189,7 @@ namespace DriverApp.Gateway
 
         private void AmendReservation(long id, ReservationRequest body)
         {
-            var tour = FindReservation(id);
+            var tour = FindTourOfReservation(id);
             int index = tour.WayPoints.IndexOf(tour.WayPoints.First(w => w.WayPointID == id));
             var wayPoint = CancelReservation(id);
             try
@@ -242,14 +242,13 @@ namespace DriverApp.Gateway
 
         private Status Health(HttpListenerRequest request)
         {
-            string host = request.LocalEndPoint.Address.ToString();
             return new Status("UP", new DependencyStatus("UP", "in-memory"), new DependencyStatus("UP", "in-process"),
-                new ServiceStatus("UP", "cargo-driver-gateway", "1.0.0", BuildDate, false, "local", host));
+                new ServiceStatus("UP", "cargo-driver-gateway", "1.0.0", BuildDate, false, "local", request.LocalEndPoint.Address.ToString()));
         }
 
         private TripWayPoint CancelReservation(long id)
         {
-            var tour = FindReservation(id);
+            var tour = FindTourOfReservation(id);
             var wayPoint = tour.WayPoints.First(w => w.WayPointID == id);
             tour.WayPoints.Remove(wayPoint);
             tour.Version++;
@@ -266,7 +265,7 @@ namespace DriverApp.Gateway
             return tour;
         }
 
-        private Tour FindReservation(long id)
+        private Tour FindTourOfReservation(long id)
         {
             var tour = _tours.Values.FirstOrDefault(t => t.WayPoints.Any(w => w.WayPointID == id));
             if (tour == null)

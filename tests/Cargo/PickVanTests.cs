@@ -10,7 +10,7 @@ using Xunit;
 
 namespace DriverApp.Tests.Cargo
 {
-    // Issue 6: from the login page to Pick Van, with the vans of the day's tours from the gateway, and on to the main page.
+    // From the login page to Pick Van, with the vans of the day's tours from the gateway, and on to the main page.
     [Collection("cargo")]
     public class PickVanTests : CargoTests
     {

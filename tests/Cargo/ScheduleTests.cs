@@ -6,7 +6,7 @@ using Xunit;
 
 namespace DriverApp.Tests.Cargo
 {
-    // Issue 7: the chosen van's schedule, its popup and states, the route map, the side menu and the collection info.
+    // The chosen van's schedule, its popup and states, the route map, the side menu and the collection info.
     [Collection("cargo")]
     public class ScheduleTests : CargoTests
     {

@@ -22,7 +22,7 @@ namespace DriverApp.Configuration
             builder.RegisterInstance(new PlatformProvider(Setting("DBPath"))).As<IPlatformProvider>();
             builder.RegisterType<LoadingService>().As<ILoadingService>().SingleInstance();
             builder.RegisterType<DatabaseService>().As<IDatabaseService>().SingleInstance();
-            builder.RegisterType<PickupTable>().As<IPickupTable>().As<IDatabaseTableIntialiser>().SingleInstance();
+            builder.RegisterType<PickupTable>().As<IPickupTable>().As<IDatabaseTableInitialiser>().SingleInstance();
             builder.RegisterType<RoutesService>().As<IRoutesService>().SingleInstance()
                 .OnActivating(e =>
                 {
@@ -43,7 +43,7 @@ namespace DriverApp.Configuration
             var container = builder.Build();
 
             container.Resolve<IDatabaseService>().Initialise();
-            foreach (var table in container.Resolve<IEnumerable<IDatabaseTableIntialiser>>())
+            foreach (var table in container.Resolve<IEnumerable<IDatabaseTableInitialiser>>())
                 table.Initialise();
 
             var locator = new AutofacServiceLocator(container);

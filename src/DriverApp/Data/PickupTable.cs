@@ -10,7 +10,7 @@ using DriverApp.ViewModels;
 namespace DriverApp.Data
 {
     // The pickups whose state was set, kept across restarts
-    public class PickupTable : IPickupTable, IDatabaseTableIntialiser
+    public class PickupTable : IPickupTable, IDatabaseTableInitialiser
     {
         private readonly IDatabaseService _databaseService;
 

@@ -8,7 +8,7 @@ namespace DriverApp.UI
         {
             Text = text;
             TextColor = Color.White;
-            BackgroundColor = ZalradexPallet.Blue;
+            BackgroundColor = ZalradexPalette.Blue;
         }
     }
 }

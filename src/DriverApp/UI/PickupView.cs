@@ -57,7 +57,7 @@ namespace DriverApp.UI
 
             var stick = new BoxView()
             {
-                BackgroundColor = ZalradexPallet.Blue,
+                BackgroundColor = ZalradexPalette.Blue,
                 WidthRequest = 2,
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 HorizontalOptions = LayoutOptions.Center

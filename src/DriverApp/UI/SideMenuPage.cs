@@ -12,7 +12,7 @@ namespace DriverApp.UI
         {
             Title = "Menu";
             Icon = "marque";
-            BackgroundColor = ZalradexPallet.White;
+            BackgroundColor = ZalradexPalette.White;
             _pageStack.Padding = new Thickness(0, 30, 0, 0);
 
             AddMenuItems();
@@ -21,7 +21,7 @@ namespace DriverApp.UI
 
         private void AddMenuItems()
         {
-            var dataTempalte = new DataTemplate(typeof(MenuItemView));
+            var dataTemplate = new DataTemplate(typeof(MenuItemView));
 
             var header = new StackLayout
             {
@@ -37,7 +37,7 @@ namespace DriverApp.UI
             {
                 RowHeight = 45,
                 Header = header,
-                ItemTemplate = dataTempalte,
+                ItemTemplate = dataTemplate,
                 BackgroundColor = Color.Transparent,
                 SeparatorColor = Color.Transparent
             };

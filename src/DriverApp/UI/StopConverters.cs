@@ -23,9 +23,9 @@ namespace DriverApp.UI
         }
     }
 
-    public class MiddleItemConverted : IValueConverter
+    public class MiddleItemConverter : IValueConverter
     {
-        public MiddleItemConverted(int total)
+        public MiddleItemConverter(int total)
         {
             _total = total;
         }

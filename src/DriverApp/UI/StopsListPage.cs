@@ -13,14 +13,14 @@ namespace DriverApp.UI
         {
             Icon = "list_icon.png";
             var grid = new Grid();
-            var dataTempalte = new DataTemplate(typeof(PickupView));
+            var dataTemplate = new DataTemplate(typeof(PickupView));
 
             var pickupList = new ListView()
             {
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 RowHeight = 70,
-                ItemTemplate = dataTempalte,
+                ItemTemplate = dataTemplate,
                 BackgroundColor = Color.Transparent,
                 BindingContext = ServiceLocator.Current.GetInstance<MainTabViewModel>(),
                 SeparatorColor = Color.Transparent
@@ -40,7 +40,7 @@ namespace DriverApp.UI
             var popupStack = new StackLayout()
             {
                 HeightRequest = 140,
-                BackgroundColor = ZalradexPallet.Blue,
+                BackgroundColor = ZalradexPalette.Blue,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.Center
             };

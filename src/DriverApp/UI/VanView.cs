@@ -25,7 +25,7 @@ namespace DriverApp.UI
 
             _viewLayout.Children.Add(new BoxView
             {
-                BackgroundColor = ZalradexPallet.Blue,
+                BackgroundColor = ZalradexPalette.Blue,
                 WidthRequest = 2,
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 HorizontalOptions = LayoutOptions.Center

@@ -1,6 +1,6 @@
 namespace DriverApp.Services
 {
-    public interface IDatabaseTableIntialiser
+    public interface IDatabaseTableInitialiser
     {
         void Initialise();
     }

@@ -38,10 +38,10 @@ namespace DriverApp.UI
             var longPoints = new List<double>();
 
             _map.Pins.Clear();
-            var mainPage = ServiceLocator.Current.GetInstance<MainTabViewModel>();
+            var mainTabViewModel = ServiceLocator.Current.GetInstance<MainTabViewModel>();
             var pickupNumber = 0;
             var first = true;
-            foreach (var pickup in mainPage.Pickups)
+            foreach (var pickup in mainTabViewModel.Pickups)
             {
                 pickupNumber++;
 

@@ -68,10 +68,10 @@ namespace DriverApp.ViewModels
             SetState(PickupType.PickupCompleted);
         }
 
-        private void SetState(PickupType pickup)
+        private void SetState(PickupType pickupType)
         {
             ShowPopup = false;
-            SelectedPickup.SetState(pickup);
+            SelectedPickup.SetState(pickupType);
 
             _routeService.SavePickup(SelectedPickup);
         }

@@ -129,7 +129,7 @@ namespace driverApp
 
 		protected override void OnCreate ( Bundle bundle )
 		{
-			var timezone = Resources.Configuration.Locale;
+			var locale = Resources.Configuration.Locale;
 
 
 			_tf = Typeface.CreateFromAsset (Android.App.Application.Context.Assets, "fonts/digital-7.ttf");
@@ -379,15 +379,15 @@ namespace driverApp
 
                 if (menu.FindItem(Resource.Id.action_clear_login_data) != null) {
 
-                    bool bDisabled = true;
+                    bool bEnabled = true;
                     if (state >= (int)State.BREAK)
                     {
-                        bDisabled = false;
+                        bEnabled = false;
                     }
 
-                    menu.FindItem(Resource.Id.action_clear_login_data).SetEnabled(bDisabled);
-                    menu.FindItem(Resource.Id.parameters).SetEnabled(bDisabled);
-                    menu.FindItem(Resource.Id.clear_history).SetEnabled(bDisabled);
+                    menu.FindItem(Resource.Id.action_clear_login_data).SetEnabled(bEnabled);
+                    menu.FindItem(Resource.Id.parameters).SetEnabled(bEnabled);
+                    menu.FindItem(Resource.Id.clear_history).SetEnabled(bEnabled);
 
                     string strClock = this.Resources.GetText(Resource.String.str_show_clock_on);
                     if ( _cd._bShowClock )
@@ -1827,15 +1827,15 @@ namespace driverApp
 		{
 			bool ret = false;
 
-			AlertDialog mexico = new AlertDialog.Builder(this).Create();
-			mexico.SetTitle(this.Resources.GetText(Resource.String.str_navigate));
+			AlertDialog dialog = new AlertDialog.Builder(this).Create();
+			dialog.SetTitle(this.Resources.GetText(Resource.String.str_navigate));
 			string strText = this.Resources.GetText(Resource.String.str_navigate_choose);
-			mexico.SetMessage(strText);
+			dialog.SetMessage(strText);
 
 
-			mexico.SetButton(this.Resources.GetText(Resource.String.str_navigate_delivery), handlerEndNavigate );
-			mexico.SetButton2(this.Resources.GetText(Resource.String.str_navigate_pickup), handlerEndNavigate );
-			mexico.Show();
+			dialog.SetButton(this.Resources.GetText(Resource.String.str_navigate_delivery), handlerEndNavigate );
+			dialog.SetButton2(this.Resources.GetText(Resource.String.str_navigate_pickup), handlerEndNavigate );
+			dialog.Show();
 
 			return ret;
 		}
@@ -2241,8 +2241,6 @@ namespace driverApp
 
 		private string GetCurrentAdress( double lat, double lon )
 		{
-			string strAdress;
-
 			string strGata = "?";
 			string strNr = "?";
 			string strOrt = "?";
@@ -2264,8 +2262,7 @@ namespace driverApp
 				Toast.MakeText ( this, ex.ToString(), ToastLength.Long ).Show();
 			}
 
-			strAdress = string.Format ("{0}_{1}_{2}", strGata, strNr, strOrt);
-			return strAdress;
+			return string.Format ("{0}_{1}_{2}", strGata, strNr, strOrt);
 		}
 
 
@@ -2867,7 +2864,7 @@ namespace driverApp
 			TimeSpan ts_pos = now - _dateSYS;
 			TimeSpan ts_tax = now - _dateTAX;
 
-			TextView status_gps = (TextView)FindViewById<TextView>(Resource.Id.textView_status_gps);
+			TextView status_gps = FindViewById<TextView>(Resource.Id.textView_status_gps);
 			if (status_gps != null)
 			{
 				if (state < (int)State.BREAK)
@@ -2887,7 +2884,7 @@ namespace driverApp
 				}
 			}
 
-			TextView status_server = (TextView)FindViewById<TextView>(Resource.Id.textView_server);
+			TextView status_server = FindViewById<TextView>(Resource.Id.textView_server);
 			if (status_server != null)
 			{
 				if (state < (int)State.BREAK)
@@ -2907,11 +2904,11 @@ namespace driverApp
 				}
 			}
 
-			TextView status_taximeter = (TextView)FindViewById<TextView>(Resource.Id.textView_taxameter);
+			TextView status_taximeter = FindViewById<TextView>(Resource.Id.textView_taxameter);
 			if (status_taximeter != null)
 			{
 				float f1_fare = 0.0f;				
-				TextView schedule_digital_clock = (TextView)FindViewById<TextView>(Resource.Id.schedule_digital_clock);
+				TextView schedule_digital_clock = FindViewById<TextView>(Resource.Id.schedule_digital_clock);
 				if (IsDigitaxF1 () == true)
 				{
 					if (ts_tax.TotalSeconds > 10)
@@ -2982,7 +2979,7 @@ namespace driverApp
 		private void AddNotification()
 		{
 			Bundle bundle = new Bundle ();
-			bundle.PutInt ("count", (int)_count);
+			bundle.PutInt ("count", _count);
 
 			var contentIntent = new Intent(this, typeof(MainActivity));
 			contentIntent.SetFlags(ActivityFlags.PreviousIsTop);
@@ -3060,11 +3057,11 @@ namespace driverApp
 
 			if (bDialog)
 			{
-				AlertDialog mexico = new AlertDialog.Builder(this).Create();
-				mexico.SetTitle("Problem!");
-				mexico.SetMessage(strMessage);
-				mexico.SetButton("Stäng", handlerQuit );
-				mexico.Show();
+				AlertDialog dialog = new AlertDialog.Builder(this).Create();
+				dialog.SetTitle("Problem!");
+				dialog.SetMessage(strMessage);
+				dialog.SetButton("Stäng", handlerQuit );
+				dialog.Show();
 				return;
 			}
 
@@ -3182,9 +3179,9 @@ namespace driverApp
 		{
 			Android.Util.DisplayMetrics metrics = context.Resources.DisplayMetrics;
 
-			float yInches = metrics.WidthPixels / metrics.Xdpi;
-			float xInches = metrics.HeightPixels / metrics.Ydpi;
-			double diagonalInches = Math.Sqrt(Math.Pow(xInches, 2) + Math.Pow(yInches, 2));
+			float widthInches = metrics.WidthPixels / metrics.Xdpi;
+			float heightInches = metrics.HeightPixels / metrics.Ydpi;
+			double diagonalInches = Math.Sqrt(Math.Pow(heightInches, 2) + Math.Pow(widthInches, 2));
 
 			return  diagonalInches >= 6;
 		}
@@ -3193,10 +3190,10 @@ namespace driverApp
 		private static bool IsLandscape ( Android.Content.Context context ) 
 		{
 			Android.Util.DisplayMetrics metrics = context.Resources.DisplayMetrics;
-			float yInches = metrics.WidthPixels;
-			float xInches = metrics.HeightPixels;
+			float width = metrics.WidthPixels;
+			float height = metrics.HeightPixels;
 
-			return  yInches > xInches;
+			return  width > height;
 		}
 
 

@@ -875,7 +875,7 @@ namespace driverApp
 				webView1.Settings.JavaScriptEnabled = true;
 
 				var wvc = new MyWebViewClient ();
-				wvc.c = this;
+				wvc.activity = this;
 				wvc.bTop = _bTop;
 				wvc.bBottom = _bBottom;
 				webView1.SetWebViewClient (wvc);

@@ -5,7 +5,7 @@ namespace driverApp
 {
 	public class MyWebViewClient : WebViewClient
 	{
-		public Activity c;
+		public Activity activity;
 		public bool bTop = false;
 		public bool bBottom = false;
 

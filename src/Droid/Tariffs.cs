@@ -71,9 +71,7 @@ namespace driverApp
 			{
 				var data = wc.DownloadData(url);
 				UTF8Encoding enc = new UTF8Encoding();
-				string str = enc.GetString(data);
-
-				result = str;
+				result = enc.GetString(data);
 			}
 			catch(WebException e)
 			{

@@ -303,7 +303,7 @@ namespace driverApp
 			return bRet;
 		}
 
-		public static string GetBookingText(long id, bool bConverHTML = true)
+		public static string GetBookingText(long id, bool bConvertHTML = true)
 		{
 			string strRet = "";
 
@@ -314,14 +314,14 @@ namespace driverApp
 				SqliteDataReader sqliteReader = command.ExecuteReader();
 				while (sqliteReader.Read()) 
 				{
-					strRet = (string) sqliteReader["Text"].ToString();
+					strRet = sqliteReader["Text"].ToString();
 				}
 				sqliteReader.Close ();
 				command.Dispose ();
 			}
 			sqliteConnection.Close ();
 
-			if (bConverHTML) {
+			if (bConvertHTML) {
 				strRet = System.Web.HttpUtility.HtmlEncode (strRet);
 			}
 
@@ -348,7 +348,7 @@ namespace driverApp
 			return strRet;
 		}
 
-		public static string GetCurrentBookingText(bool bConverHTML = true, bool bLandscape=true)
+		public static string GetCurrentBookingText(bool bConvertHTML = true, bool bLandscape=true)
 		{
 			string strRet = "";
 
@@ -518,7 +518,7 @@ namespace driverApp
 
 
 						strRet += "</footer>";
-					} else if (bConverHTML) {
+					} else if (bConvertHTML) {
 						strRet = System.Web.HttpUtility.HtmlEncode (strRet);
 					}
 
@@ -651,8 +651,7 @@ namespace driverApp
 		{
 			int iret = 0;
 			if (CheckCurrentIndex () > 0) {
-				long ltest = CurrentBookings[BookingIndex].Ftj_flag;
-				if (ltest == 3) {
+				if (CurrentBookings[BookingIndex].Ftj_flag == 3) {
 					string strtmp = CurrentBookings[BookingIndex].Text;
 
 					int  pos1 = strtmp.IndexOf("PLA", 0);
@@ -735,7 +734,7 @@ namespace driverApp
 			return _listAcceptId;
 		}
 
-		public static bool AcceptIdAlreadyExistst(long id)
+		public static bool AcceptIdAlreadyExists(long id)
 		{
 			bool bExist = false;
 			for (int i = 0, tot = _listAcceptId.Count; i < tot; i++)
@@ -1055,7 +1054,7 @@ namespace driverApp
 						double destlon_=0;
 						long ftj_flag = 0;
 						double priserExkMoms_ = 0;
-						long paymetid = 0;
+						long paymentid = 0;
 						long message_ = 0;
 						long tur_ = 0;
 
@@ -1065,7 +1064,7 @@ namespace driverApp
 						lret = long.Parse (tur);
 
 						long.TryParse (kast,out ftj_flag);
-						long.TryParse(betalsatt,out paymetid);
+						long.TryParse(betalsatt,out paymentid);
 						long.TryParse (message, out message_);
 						long.TryParse (turnr, out tur_);
 
@@ -1116,7 +1115,7 @@ namespace driverApp
 						}
 
 						_LatestPassId = signatur;
-						Booking bokkning = new Booking () { 
+						Booking bokning = new Booking () { 
 							Id = tur,
 							PassId = signatur,
 							Date = ordertid,
@@ -1127,13 +1126,13 @@ namespace driverApp
 							DestLat = destlat_,
 							DestLon = destlon_,
 							Price = priserExkMoms_,
-							PaymentId = paymetid,
+							PaymentId = paymentid,
 							Message = message_,
 							Tur=tur_
 						};
-						Insert (bokkning);
+						Insert (bokning);
 
-						if (!AcceptIdAlreadyExistst (lret)) {
+						if (!AcceptIdAlreadyExists (lret)) {
 							_listAcceptString.Add (strText);
 							_listAcceptId.Add (lret);
 						}
@@ -1210,8 +1209,8 @@ namespace driverApp
 								DateTime dtTicket = DateTime.Parse(CurrentBookings[lastIndex].Date, provider, DateTimeStyles.AssumeLocal);
 								TimeSpan span = DateTime.Now-dtTicket;
 								if (span.TotalHours < 2) {
-									TimeSpan offsett = new TimeSpan (0, 1, 0);
-									dtTicket = dtTicket + offsett;
+									TimeSpan offset = new TimeSpan (0, 1, 0);
+									dtTicket = dtTicket + offset;
 									dat = dtTicket.ToString ("yyyy-MM-dd HH:mm");
 								}
 							}
@@ -1230,7 +1229,7 @@ namespace driverApp
 						};
 						Insert (message);
 
-						if (!AcceptIdAlreadyExistst (lret)) {
+						if (!AcceptIdAlreadyExists (lret)) {
 							_listAcceptString.Add (text);
 							// Message ids are not added to the accept id list
 						}
@@ -1483,32 +1482,32 @@ namespace driverApp
 					while (sqliteReader.Read())
 					{
 						long ltmpFtj = 0;				
-						double ltmpPrice = 0.0;
+						double dtmpPrice = 0.0;
 						long ltmpPaymentId = 0;
 						double dtmpDestLat = 0.0;
 						double dtmpDestLon = 0.0;
 						long ltmpMessage = 0;
 						long ltmpTur = 0;
-						long.TryParse((string) sqliteReader["Ftj_Flag"].ToString(),out ltmpFtj);
-						double.TryParse((string) sqliteReader["Price"].ToString(),out ltmpPrice);
-						long.TryParse((string) sqliteReader["PaymentId"].ToString(),out ltmpPaymentId);
-						double.TryParse((string) sqliteReader["DestLat"].ToString(),out dtmpDestLat);
-						double.TryParse((string) sqliteReader["DestLon"].ToString(),out dtmpDestLon);
-						long.TryParse((string) sqliteReader["Message"].ToString(),out ltmpMessage);
-						long.TryParse((string) sqliteReader["Tur"].ToString(),out ltmpTur);
+						long.TryParse(sqliteReader["Ftj_Flag"].ToString(),out ltmpFtj);
+						double.TryParse(sqliteReader["Price"].ToString(),out dtmpPrice);
+						long.TryParse(sqliteReader["PaymentId"].ToString(),out ltmpPaymentId);
+						double.TryParse(sqliteReader["DestLat"].ToString(),out dtmpDestLat);
+						double.TryParse(sqliteReader["DestLon"].ToString(),out dtmpDestLon);
+						long.TryParse(sqliteReader["Message"].ToString(),out ltmpMessage);
+						long.TryParse(sqliteReader["Tur"].ToString(),out ltmpTur);
 
 						Booking booking = new Booking () 
 						{
-							Id = (string) sqliteReader["Id"].ToString(),
-							PassId = (string) sqliteReader["PassId"].ToString(),
-							Date = (string) sqliteReader["Date"].ToString(),
-							Text = (string) sqliteReader["Text"].ToString(),
-							Lat = double.Parse((string) sqliteReader["Lat"].ToString()),
-							Lon = double.Parse((string) sqliteReader["Lon"].ToString()),
+							Id = sqliteReader["Id"].ToString(),
+							PassId = sqliteReader["PassId"].ToString(),
+							Date = sqliteReader["Date"].ToString(),
+							Text = sqliteReader["Text"].ToString(),
+							Lat = double.Parse(sqliteReader["Lat"].ToString()),
+							Lon = double.Parse(sqliteReader["Lon"].ToString()),
 							Ftj_flag = ltmpFtj,
-							StartDate = (string) sqliteReader["StartDate"].ToString(),
-							EndDate   = (string) sqliteReader["EndDate"].ToString(),
-							Price = ltmpPrice,
+							StartDate = sqliteReader["StartDate"].ToString(),
+							EndDate   = sqliteReader["EndDate"].ToString(),
+							Price = dtmpPrice,
 							PaymentId = ltmpPaymentId,
 							DestLat = dtmpDestLat,
 							DestLon = dtmpDestLon,
@@ -1517,7 +1516,7 @@ namespace driverApp
 						};
 
 
-						if (((string) sqliteReader["Id"].ToString() == bookId)) {
+						if ((sqliteReader["Id"].ToString() == bookId)) {
 							BookingIndex = iIndex;
 						}
 						bookingList.Add (booking);
@@ -1550,16 +1549,16 @@ namespace driverApp
 				int tot = 0;
 				while (sqliteReader.Read())
 				{
-					string item = (string) sqliteReader["Date"].ToString() + " Pass: " + (string) sqliteReader["PassId"].ToString() + 
-						" Antal Noder: " + (string) sqliteReader["c"].ToString ();
+					string item = sqliteReader["Date"].ToString() + " Pass: " + sqliteReader["PassId"].ToString() + 
+						" Antal Noder: " + sqliteReader["c"].ToString ();
 					itemsList.Add (item);
 					if (tot == 0) {
-						_currDate = (string)sqliteReader ["Date"].ToString ();
+						_currDate = sqliteReader ["Date"].ToString ();
 					}
-					if (_LatestPassId == "" && (string)sqliteReader ["PassId"].ToString () != "0")
+					if (_LatestPassId == "" && sqliteReader ["PassId"].ToString () != "0")
 					{
-						_LatestPassId = (string)sqliteReader ["PassId"].ToString ();
-						_currPass = (string) sqliteReader ["PassId"].ToString ();
+						_LatestPassId = sqliteReader ["PassId"].ToString ();
+						_currPass = sqliteReader ["PassId"].ToString ();
 					}
 					++tot;
 					bRet = true;
@@ -1596,8 +1595,8 @@ namespace driverApp
 
 
 			lprefId += 1;
-			string lNextMyBookingId = string.Format ("{0}{1:00000}", lCarNo, lprefId);
-			long.TryParse (lNextMyBookingId, out lretid);
+			string strNextMyBookingId = string.Format ("{0}{1:00000}", lCarNo, lprefId);
+			long.TryParse (strNextMyBookingId, out lretid);
 
 			Android.Content.ISharedPreferencesEditor editor = prefs.Edit ();
 			editor.PutLong ("LastBookingId", lprefId);

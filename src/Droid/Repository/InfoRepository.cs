@@ -100,7 +100,7 @@ namespace driverApp
             datas.Clear();
 
             String[] resultString = System.Text.RegularExpressions.Regex.Split(str, ";;");
-            int len = (int)resultString.Count<string>();
+            int len = resultString.Count<string>();
             if (len >= 2)
             {
                 for (int i = 1; i < len; i++)
@@ -111,27 +111,26 @@ namespace driverApp
                     }
 
                     string s = resultString[i];
-                    String[] card = System.Text.RegularExpressions.Regex.Split(s, ":");
-                    if ((int)card.Count<string>() > 2)
+                    String[] fields = System.Text.RegularExpressions.Regex.Split(s, ":");
+                    if (fields.Count<string>() > 2)
                 {
-                        Info j = new Info();
+                        Info info = new Info();
 
                         int nZone = 0;
-                        Int32.TryParse(card[0].Trim(), out nZone);
-                        string prefix = "[" + card[0].Trim() + "] ";
+                        Int32.TryParse(fields[0].Trim(), out nZone);
+                        string prefix = "[" + fields[0].Trim() + "] ";
                         string strZoneName = _z.GetZoneName(nZone);
-                        string strZoneData = prefix + strZoneName;
-                        j.strZone = strZoneData;
+                        info.strZone = prefix + strZoneName;
 
-                        Int32.TryParse(card[1], out j.nBookings);
-                        j.strCarInfo = card[2];
+                        Int32.TryParse(fields[1], out info.nBookings);
+                        info.strCarInfo = fields[2];
                         
-                        if (j.strCarInfo.Length > 0)
+                        if (info.strCarInfo.Length > 0)
                         {
-                            Int32.TryParse(card[2].Substring(0,1), out j.nCars);
+                            Int32.TryParse(fields[2].Substring(0,1), out info.nCars);
                         }
 
-                        datas.Add(j);
+                        datas.Add(info);
                 }
                 }
             }

@@ -729,7 +729,7 @@ namespace driverApp
 
             byte[] conv_num = new byte[16];
             conv_num = System.Text.Encoding.ASCII.GetBytes(str.Substring(0, 8));
-            conv_num.CopyTo((byte[])pek, (int)pos);
+            conv_num.CopyTo(pek, pos);
 
             return nPad * 2;
         } // AddLong
@@ -743,16 +743,16 @@ namespace driverApp
             {
                 str = nValue.ToString("D4");
                 conv_num = System.Text.Encoding.ASCII.GetBytes(str.Substring(2, 2));
-                conv_num.CopyTo((byte[])pek, (int)pos);
+                conv_num.CopyTo(pek, pos);
 
                 conv_num = System.Text.Encoding.ASCII.GetBytes(str.Substring(0, 2));
-                conv_num.CopyTo((byte[])pek, (int)pos + 2);
+                conv_num.CopyTo(pek, pos + 2);
             }
             else
             {
                 str = nValue.ToString("D2");
                 conv_num = System.Text.Encoding.ASCII.GetBytes(str.Substring(0, 2));
-                conv_num.CopyTo((byte[])pek, (int)pos);
+                conv_num.CopyTo(pek, pos);
             }
             return nPad;
         } // AddInt
@@ -762,7 +762,7 @@ namespace driverApp
             byte[] conv_num = new byte[16];
             string str = ch.ToString("X2");
             conv_num = System.Text.Encoding.ASCII.GetBytes(str.Substring(0, 2));
-            conv_num.CopyTo((byte[])pek, (int)pos);
+            conv_num.CopyTo(pek, pos);
             return 2;
         } // AddChar
 
@@ -793,9 +793,7 @@ namespace driverApp
                 crc ^= pres;
                 pres++;
             }
-            int nReturn = AddChar(crc, ref pek, n);
-
-            return nReturn;
+            return AddChar(crc, ref pek, n);
         } // AddCRC
 
 
@@ -808,7 +806,7 @@ namespace driverApp
 
             int n;
 
-            if ((pek[0] == 0x06 || pek[0] == 0x04) && pek[1] == 0x01)
+            if ((pek[0] == ACK || pek[0] == EOT) && pek[1] == SOH)
             {
                 byte[] new_buffer = new byte[len];
                 len--;
@@ -860,7 +858,7 @@ namespace driverApp
                     int front = pek[i];
                     int back = pek[i+1];
 
-                    if( (i > 140) && (front == 0x03) && (back == 0x02) )
+                    if( (i > 140) && (front == ETX) && (back == STX) )
                     {
                         n--;
                         i += 15;
@@ -1033,7 +1031,7 @@ namespace driverApp
                 // SV event type
                 if (strCommand == "SV" && (len > 7))
                 {
-                    switch(pek[7])
+                    switch(pek[PARSE_DATA_OFFSET])
                     {
                         case 2: _strTaximeterSubVersion = "2"; break;
                         case 3: _strTaximeterSubVersion = "3"; break;
@@ -1058,7 +1056,7 @@ namespace driverApp
                 if (strCommand == "SQ" && (len > 7))
                 {
                     string strlog = string.Format("CommTax SQ: len: {0}, packet: {1}",
-                        (int)f1_sq.data_len, _f1_sq_packet);
+                        f1_sq.data_len, _f1_sq_packet);
                     DoLog(strlog);
 
                     // first packet contains shift id;
@@ -1068,12 +1066,12 @@ namespace driverApp
                     }
 
                     // copy every data
-                    int l = (int)len - 7 - 2;
+                    int l = len - PARSE_DATA_OFFSET - 2;
                     if (l < 0)
                     {
                         l = 0;
                     }
-                    Array.Copy(pek, 7, f1_sq.data, f1_sq.data_len, l);
+                    Array.Copy(pek, PARSE_DATA_OFFSET, f1_sq.data, f1_sq.data_len, l);
 
                     f1_sq.data_len = f1_sq.data_len + l;
                     _f1_sq_packet++;
@@ -1110,8 +1108,8 @@ namespace driverApp
         {
             int ValueF = 0;
 
-            ValueF = ((Int32)(pek[offset]));
-            ValueF += ((Int32)(pek[offset + 1] * 256));
+            ValueF = pek[offset];
+            ValueF += pek[offset + 1] * 256;
             
             return ValueF;
         } // ParseUShort
@@ -1151,10 +1149,7 @@ namespace driverApp
             TimeSpan span = new TimeSpan(ValueF * TimeSpan.TicksPerMinute);
             dt += span;
 
-            string strdate;
-            strdate = dt.ToString("yyyy-MM-dd HH:mm:ss");
-
-            return strdate;
+            return dt.ToString("yyyy-MM-dd HH:mm:ss");
         } // ParseUTrisDate
 
         private int ParseShift(ref byte[] pek, int len)
@@ -1162,7 +1157,7 @@ namespace driverApp
             int ret = 0;
 
             int start_year = 1988;
-            int offset = 7;
+            int offset = PARSE_DATA_OFFSET;
             string strDate, strTS, strTaxPlate;
             int nZone;
             long lDriverID;
@@ -1217,9 +1212,7 @@ namespace driverApp
             chkBytes[len + 1] = 0x01;
             System.Array.Copy(data, chkBytes, len);
 
-            byte[] dstBytes = Ionic.Zlib.ZlibStream.CompressBuffer(chkBytes);
-
-            return dstBytes;
+            return Ionic.Zlib.ZlibStream.CompressBuffer(chkBytes);
         } // compress
 
 

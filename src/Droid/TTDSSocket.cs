@@ -81,7 +81,7 @@ namespace driverApp
             BeginReading();
         }
 
-        public int WriteString(string message)
+        public int WriteString(string message, bool bSendAgain = true)
         {
             int err = 0;
             if (!_bConnected)
@@ -125,8 +125,8 @@ namespace driverApp
               err = -1;
           }
           /* the connection was restarted: send the message once more */
-          if (err != 0 && _bConnected)
-              err = WriteString(message.Substring(0, message.Length - 2));
+          if (err != 0 && _bConnected && bSendAgain)
+              err = WriteString(message.Substring(0, message.Length - 2), false);
           return err;
          }
 
